@@ -108,10 +108,11 @@ namespace TALLENEX.AppLauncher
 		{
 		}
 
-		//! Constructor that saves the AppSettings object.
+		//! Constructor that saves the AppSettings object and fills _fileName and CmdLine from it.
 		public AppLauncher(AppSettings settings) 
 		{
 			Settings = settings;
+			UpdateCmdLine();
 		}
 
 		//! SetUp method is used by Settings as additional information that should put the engine 
@@ -242,10 +243,8 @@ namespace TALLENEX.AppLauncher
 					_stdErrorReaderThread.Join();
 
 					// send notification to notify that we are at the end...
+					// The process is not closed, so ExitCode can still be read after Run.
 					SendProcessEndNotification();
-					// Close comes after the notification, because the notification still reads the
-					// streams and ExitCode.
-					_process.Close();
 				}
 				else 
 				{

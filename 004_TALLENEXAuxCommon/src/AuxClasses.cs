@@ -21,10 +21,10 @@ namespace TALLENEX.AuxCommon
     {
         public SplitFNameAndPath SplitFilePath (string fileNameAndPath)
         {
-            // Splits at the last backslash, so a path without one throws, and a file name without
-            // a dot throws at the second split. For "C:\dir\a.b.txt" this gives Path "C:\dir",
-            // FullName "a.b.txt", NameRoot "a.b" and Extension "txt".
-            int pos1 = fileNameAndPath.LastIndexOf("\\");
+            // Splits at the last backslash or slash, so a path without either throws, and a file
+            // name without a dot throws at the second split. For "C:\dir\a.b.txt" this gives Path
+            // "C:\dir", FullName "a.b.txt", NameRoot "a.b" and Extension "txt".
+            int pos1 = fileNameAndPath.LastIndexOfAny(new char[] { '\\', '/' });
             string path = fileNameAndPath.Substring(0, pos1);
             string fullName = fileNameAndPath.Substring(pos1 + 1);
             int pos2 = (fullName).LastIndexOf(".");

@@ -31,9 +31,9 @@ namespace TALLENEX.AppLauncher
 		public void TestSave()
 		{
 			Settings.AppPath = "test_appPath";
-			Settings.SetUpParameters.Add("g", "5");
-			Settings.CmdParameters.Add("-f", "10");
-			Settings.CmdParameters.Add("-c", "");
+			Settings.SetUpParameters.Add("g", new Parameter("g", "", "5"));
+			Settings.CmdParameters.Add("-f", new Parameter("-f", "", "10"));
+			Settings.CmdParameters.Add("-c", new Parameter("-c", "", ""));
 
 			Settings.SaveToFile("AppSettingsSave.xml");
 		}
@@ -41,15 +41,15 @@ namespace TALLENEX.AppLauncher
 		[Test]
 		public void TestLoad()
 		{
-			// Reads the file written by TestSave, so this test passes only if TestSave has already
-			// run in the same working directory.
+			// Writes the file through TestSave first; loading clears the settings before reading it.
+			TestSave();
 			Settings.LoadFromFile("AppSettingsSave.xml");
 			Assert.AreEqual("test_appPath", Settings.AppPath);
-			Assert.AreEqual("5", (string) Settings.SetUpParameters["g"]);
-			Assert.AreEqual("10", (string) Settings.CmdParameters["-f"]);
-			Assert.AreEqual("", (string) Settings.CmdParameters["-c"]);
+			Assert.AreEqual("5", ((Parameter) Settings.SetUpParameters["g"]).Value);
+			Assert.AreEqual("10", ((Parameter) Settings.CmdParameters["-f"]).Value);
+			Assert.AreEqual("", ((Parameter) Settings.CmdParameters["-c"]).Value);
 			// A key that is not present yields null from the Hashtable; no exception is thrown.
-			Assert.AreEqual(null, (string) Settings.CmdParameters["-a"]);
+			Assert.AreEqual(null, Settings.CmdParameters["-a"]);
 
 		}
 
