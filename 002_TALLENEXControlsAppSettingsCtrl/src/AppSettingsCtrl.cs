@@ -162,9 +162,8 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 		}
 
 		/// <summary>
-		/// Command parameters are keyed by their command string. Set-up parameters use the
-		/// Parameter itself as the key. Each row's Tag holds its Parameter, and edits write back
-		/// through the Tag.
+		/// Both tables are keyed by the command string and hold Parameter values. Each row's Tag
+		/// holds its Parameter, and edits write back through the Tag.
 		/// </summary>
 		public void LoadSettings(AppSettings appSettings)
 		{
@@ -184,7 +183,7 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 				listView1.Items.Add(lvi);
 			}
 
-			foreach(TALLENEX.AppLauncher.Parameter param in appSettings.SetUpParameters.Keys)
+			foreach(TALLENEX.AppLauncher.Parameter param in appSettings.SetUpParameters.Values)
 			{
 				
 				string[] str = new string[2];
@@ -663,9 +662,8 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 		{
 			if(listView1.SelectedIndices.Count != 0)
 			{
-				// Each removed row's command text is used as the key in both tables. A string key
-				// can only match the command table, since set-up parameters are keyed by
-				// Parameter.
+				// Each removed row's command text is used as the key in both tables, which are
+				// both keyed by the command string.
 				foreach(ListViewItem lvi in listView1.SelectedItems)
 				{
 					listView1.Items.Remove(lvi);
@@ -752,6 +750,7 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 				listView1.SuspendLayout();
 				this.LoadSettings(_appSettings);
 				listView1.ResumeLayout();
+				this.AreSettingsChanged = true;
 				this.button_SaveSettings.Enabled = true;
 			}
 		}

@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using NUnit.Framework;
+using TALLENEX.AppLauncher;
+using TALLENEX.Controls.AppSettingsCtrl;
+
+namespace TreeViewer2.Tests
+{
+	[TestFixture]
+	public class AppSettingsCtrlTest
+	{
+		string _file;
+		string _defaultFile;
+
+		[SetUp]
+		public void Init()
+		{
+			string dir = TestContext.CurrentContext.TestDirectory;
+			_file = Path.Combine(dir, "settings_ctrl.xml");
+			_defaultFile = Path.Combine(dir, "settings_ctrl_default.xml");
+			File.WriteAllText(_file, "<doc><AppSettings name='tool'><AppPath>/bin/tool</AppPath>"
+				+ "<SetUpParameters><param><cmd>setup</cmd><type>text</type><value>s1</value></param></SetUpParameters>"
+				+ "<CmdParameters><param><cmd>-maxiters</cmd><type>int</type><value>16</value></param>"
+				+ "<param><cmd>-in</cmd><type>file</type><value>a.fasta</value></param></CmdParameters></AppSettings></doc>");
+			File.WriteAllText(_defaultFile, "<doc><AppSettings name='tool'><AppPath>/bin/tool</AppPath>"
+				+ "<CmdParameters><param><cmd>-maxiters</cmd><type>int</type><value>2</value></param></CmdParameters></AppSettings></doc>");
+		}
+
+		AppSettings Saved()
+		{
+			return new AppSettings(_file, "tool");
+		}
+
+		string ValueOf(string cmd)
+		{
+			Parameter param = (Parameter)Saved().CmdParameters[cmd];
+			return param == null ? null : param.Value;
+		}
+
+		static ListView List(FormAppSettings form)
+		{
+			return UiHelper.Find<ListView>(form, "listView1");
+		}
+
+		static void Select(FormAppSettings form, string cmd)
+		{
+			foreach (ListViewItem item in List(form).Items)
+			{
+				item.Selected = item.Text == cmd;
+			}
+		}
+
+		DialogResult Show(Action<FormAppSettings> answer)
+		{
+			UiHelper.WhenShown<FormAppSettings>(answer);
+			return new FormAppSettings(_file, _defaultFile, "tool").ShowDialog();
+		}
+
+		[Test]
+		public void EditedValueIsSavedOnOk()
+		{
+			string rows = "";
+			DialogResult result = Show(delegate(FormAppSettings form)
+			{
+				foreach (ListViewItem item in List(form).Items)
+				{
+					rows += item.Text + "=" + item.SubItems[1].Text + ";";
+				}
+				Select(form, "-maxiters");
+				AppSettingsCtrl ctrl = UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1");
+				TextBox editor = (TextBox)UiHelper.Field(ctrl, "_textBoxValue_Overlapped");
+				editor.Text = "32";
+				UiHelper.Raise(editor, "OnKeyPress", new KeyPressEventArgs((char)13));
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.AreEqual(DialogResult.OK, result);
+			StringAssert.Contains("setup=s1;", rows);
+			StringAssert.Contains("-in=a.fasta;", rows);
+			Assert.AreEqual("32", ValueOf("-maxiters"));
+			Assert.AreEqual("s1", ((Parameter)Saved().SetUpParameters["setup"]).Value);
+		}
+
+		[Test]
+		public void CancelLeavesFileUnchanged()
+		{
+			string before = File.ReadAllText(_file);
+			DialogResult result = Show(delegate(FormAppSettings form)
+			{
+				Select(form, "-in");
+				UiHelper.Click(form, "button_Delete");
+				UiHelper.Click(form, "button_Cancel");
+			});
+
+			Assert.AreEqual(DialogResult.Cancel, result);
+			Assert.AreEqual(before, File.ReadAllText(_file));
+		}
+
+		[Test]
+		public void LoadDefaultThenOkWritesDefaults()
+		{
+			Show(delegate(FormAppSettings form)
+			{
+				UiHelper.Click(form, "button_LoadDefault");
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.AreEqual("2", ValueOf("-maxiters"));
+			Assert.IsNull(ValueOf("-in"));
+		}
+
+		[Test]
+		public void NewAddsParameterAndRefusesExistingCommand()
+		{
+			string message = null;
+			Show(delegate(FormAppSettings form)
+			{
+				UiHelper.WhenShown<FormNewParameter>(delegate(FormNewParameter dialog)
+				{
+					UiHelper.Find<TextBox>(dialog, "textBox_CmdLine").Text = "-out";
+					UiHelper.Find<ComboBox>(dialog, "comboBox_Type").Text = "file";
+					UiHelper.Find<TextBox>(dialog, "textBox_Value").Text = "b.afa";
+					UiHelper.Find<TextBox>(dialog, "textBox_Description").Text = "output";
+					UiHelper.Click(dialog, "button_OK");
+				});
+				UiHelper.Click(form, "button_New");
+
+				UiHelper.WhenShown<FormNewParameter>(delegate(FormNewParameter dialog)
+				{
+					UiHelper.WhenShown<Form>(delegate(Form box)
+					{
+						message = box.Text;
+						box.Close();
+					});
+					UiHelper.Find<TextBox>(dialog, "textBox_CmdLine").Text = "-in";
+					UiHelper.Find<TextBox>(dialog, "textBox_Value").Text = "other.fasta";
+					UiHelper.Click(dialog, "button_OK");
+				});
+				UiHelper.Click(form, "button_New");
+				Assert.AreEqual(4, List(form).Items.Count);
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.AreEqual("Error", message);
+			Parameter added = (Parameter)Saved().CmdParameters["-out"];
+			Assert.AreEqual("b.afa", added.Value);
+			Assert.AreEqual("file", added.Type);
+			Assert.AreEqual("output", added.Description);
+			Assert.AreEqual("a.fasta", ValueOf("-in"));
+		}
+
+		[Test]
+		public void DeleteRemovesRowFromFile()
+		{
+			Show(delegate(FormAppSettings form)
+			{
+				Select(form, "-in");
+				UiHelper.Click(form, "button_Delete");
+				Assert.AreEqual(2, List(form).Items.Count);
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.IsNull(ValueOf("-in"));
+			Assert.AreEqual("16", ValueOf("-maxiters"));
+		}
+	}
+}
