@@ -145,19 +145,12 @@ namespace TreeViewer2.Tests
 			FormAppLauncher form = new FormAppLauncher();
 			form.ImmediateRunCmd(Path.Combine(_dir, "args_test.sh"), "hello");
 			string output = null;
-			Timer poll = new Timer();
-			poll.Interval = 100;
-			poll.Tick += delegate
+			UiHelper.WhenTrue(delegate { return form.AppFinished; }, delegate
 			{
-				if (form.AppFinished)
-				{
-					poll.Stop();
-					output = UiHelper.Find<RichTextBox>(form, "textBox_AppOut").Text;
-					Assert.AreEqual("Done", UiHelper.Find<Button>(form, "button_Stop").Text);
-					UiHelper.Click(form, "button_Stop");
-				}
-			};
-			poll.Start();
+				output = UiHelper.Find<RichTextBox>(form, "textBox_AppOut").Text;
+				Assert.AreEqual("Done", UiHelper.Find<Button>(form, "button_Stop").Text);
+				UiHelper.Click(form, "button_Stop");
+			});
 
 			Assert.AreEqual(DialogResult.OK, form.RunModal());
 			StringAssert.Contains("hello", output);

@@ -14,22 +14,71 @@ namespace TreeViewer2.Tests
 		public static void WhenShown<T>(Action<T> answer) where T : Form
 		{
 			ArrayList before = new ArrayList(Application.OpenForms);
-			Timer timer = new Timer();
-			timer.Interval = 100;
-			timer.Tick += delegate
+			T shown = null;
+			WhenTrue(delegate
 			{
 				foreach (Form form in Application.OpenForms)
 				{
 					if (form is T && form.Visible && !before.Contains(form))
 					{
-						timer.Stop();
-						timer.Dispose();
-						answer((T)form);
-						return;
+						shown = (T)form;
+						return true;
 					}
+				}
+				return false;
+			}, delegate { answer(shown); });
+		}
+
+		public static void WhenTrue(Func<bool> condition, Action then)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				if (condition())
+				{
+					timer.Stop();
+					timer.Dispose();
+					then();
 				}
 			};
 			timer.Start();
+		}
+
+		/// <summary>
+		/// Types the path into the next file dialog and presses its Open or Save button.
+		/// </summary>
+		public static void AnswerFileDialog(string path)
+		{
+			WhenShown<Form>(delegate(Form dialog)
+			{
+				foreach (Control control in All(dialog))
+				{
+					if (control is ComboBox && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDown && control.GetType() == typeof(ComboBox))
+					{
+						control.Text = path;
+					}
+				}
+				foreach (Control control in All(dialog))
+				{
+					if (control is Button && (control.Text == "Save" || control.Text == "Open"))
+					{
+						((Button)control).PerformClick();
+						return;
+					}
+				}
+			});
+		}
+
+		static ArrayList All(Control parent)
+		{
+			ArrayList all = new ArrayList();
+			foreach (Control child in parent.Controls)
+			{
+				all.Add(child);
+				all.AddRange(All(child));
+			}
+			return all;
 		}
 
 		public static T Find<T>(Control parent, string name) where T : Control

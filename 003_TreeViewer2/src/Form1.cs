@@ -561,11 +561,11 @@ namespace TreeViewer2
 				{
 					//Check if the XML file name for this dnd file already exists
 					//if so ask whether to overwrite it
-					int lastBackSlashIndex = fileDialog.FileName.LastIndexOf("\\");
+					int lastBackSlashIndex = fileDialog.FileName.LastIndexOfAny(new char[] { '\\', '/' });
 					// Derives the XML name next to the .dnd file, for example "C:\data\tree.dnd"
-					// becomes "C:\data\tree.dndxml". A name with no backslash, or a file name with
-					// no dot, makes Substring throw. That lands in the outer catch as an open
-					// error.
+					// becomes "C:\data\tree.dndxml". A name with no backslash or slash, or a file
+					// name with no dot, makes Substring throw. That lands in the outer catch as an
+					// open error.
 					string path = fileDialog.FileName.Substring(0, lastBackSlashIndex);
 					string fName = fileDialog.FileName.Substring(lastBackSlashIndex + 1);
 					int dotIndex = fName.LastIndexOf(".");
@@ -650,7 +650,7 @@ namespace TreeViewer2
 				{
 					//Check if the XML file name for this dnd file already exists
 					//if so ask whether to overwrite it
-					int lastBackSlashIndex = fileName.LastIndexOf("\\");
+					int lastBackSlashIndex = fileName.LastIndexOfAny(new char[] { '\\', '/' });
 					// Same derivation and overwrite prompt as the Open Tree menu handler, for
 					// files passed at start-up.
 					string path = fileName.Substring(0, lastBackSlashIndex);
@@ -868,9 +868,14 @@ namespace TreeViewer2
 		private void menuItem19_Click(object sender, System.EventArgs e)
 		{
 			string appPath = System.Windows.Forms.Application.StartupPath;
-			string helpfile = appPath + "\\arbodrawhelp.chm";
-			// Opens the .chm with whatever program Windows associates with that extension.
-			System.Diagnostics.Process.Start(helpfile);
+			string helpfile = System.IO.Path.Combine(appPath, "arbodrawhelp.chm");
+			// Opens the .chm with whatever program the system associates with that extension: on
+			// Unix through xdg-open, since Mono's Process.Start(file) refuses a file that is not
+			// executable.
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				System.Diagnostics.Process.Start("xdg-open", "\"" + helpfile + "\"");
+			else
+				System.Diagnostics.Process.Start(helpfile);
 		}
 	}
 }//end namespace
