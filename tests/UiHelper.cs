@@ -54,7 +54,7 @@ namespace TreeViewer2.Tests
 			{
 				foreach (Control control in All(dialog))
 				{
-					if (control is ComboBox && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDown && control.GetType() == typeof(ComboBox))
+					if (control.GetType() == typeof(ComboBox) && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDown)
 					{
 						control.Text = path;
 					}
