@@ -52,6 +52,15 @@ namespace TreeViewer2.Tests
 			}
 		}
 
+		// Types the value into the row's editor and presses Enter, as a user edits a value.
+		internal static void EditValue(FormAppSettings form, string cmd, string value)
+		{
+			Select(form, cmd);
+			TextBox editor = (TextBox)UiHelper.Field(UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1"), "_textBoxValue_Overlapped");
+			editor.Text = value;
+			UiHelper.Raise(editor, "OnKeyPress", new KeyPressEventArgs((char)13));
+		}
+
 		DialogResult Show(Action<FormAppSettings> answer)
 		{
 			UiHelper.WhenShown<FormAppSettings>(answer);
@@ -68,11 +77,7 @@ namespace TreeViewer2.Tests
 				{
 					rows += item.Text + "=" + item.SubItems[1].Text + ";";
 				}
-				Select(form, "-maxiters");
-				AppSettingsCtrl ctrl = UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1");
-				TextBox editor = (TextBox)UiHelper.Field(ctrl, "_textBoxValue_Overlapped");
-				editor.Text = "32";
-				UiHelper.Raise(editor, "OnKeyPress", new KeyPressEventArgs((char)13));
+				EditValue(form, "-maxiters", "32");
 				UiHelper.Click(form, "button_OK");
 			});
 

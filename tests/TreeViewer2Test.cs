@@ -272,14 +272,7 @@ namespace TreeViewer2.Tests
 			_form.Show();
 			UiHelper.WhenShown<FormAppSettings>(delegate(FormAppSettings dialog)
 			{
-				ListView list = UiHelper.Find<ListView>(dialog, "listView1");
-				foreach (ListViewItem item in list.Items)
-				{
-					item.Selected = item.Text == "-maxiters";
-				}
-				TextBox editor = (TextBox)UiHelper.Field(UiHelper.Find<AppSettingsCtrl>(dialog, "appSettingsCtrl1"), "_textBoxValue_Overlapped");
-				editor.Text = "2";
-				UiHelper.Raise(editor, "OnKeyPress", new KeyPressEventArgs((char)13));
+				AppSettingsCtrlTest.EditValue(dialog, "-maxiters", "2");
 				UiHelper.Click(dialog, "button_OK");
 			});
 
