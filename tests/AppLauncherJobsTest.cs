@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using NUnit.Framework;
@@ -84,6 +85,30 @@ namespace TreeViewer2.Tests
 			Assert.AreEqual(3, last.ExitCode);
 			Assert.AreEqual(0, last.ErrorCode);
 			Assert.AreEqual(3, launcher.ExitCode);
+		}
+
+		[Test]
+		public void StopFromAnotherThreadEndsRunWithCompletionEvent()
+		{
+			AppLauncher launcher = new AppLauncher();
+			launcher.Progress += new AppLauncher.ProgressEventHandler(OnProgress);
+			launcher.ImmediateRunCmd("/bin/sh", "-c", "\"echo started; exec sleep 30\"");
+			Thread stopper = new Thread(delegate()
+			{
+				while (_events.Count == 0)
+				{
+					Thread.Sleep(50);
+				}
+				launcher.Stop();
+			});
+			stopper.Start();
+
+			launcher.Run();
+
+			stopper.Join();
+			ProgressEventArgs last = (ProgressEventArgs)_events[_events.Count - 1];
+			Assert.IsTrue(last.IsComplete);
+			Assert.AreEqual(137, last.ExitCode);
 		}
 
 		[Test]

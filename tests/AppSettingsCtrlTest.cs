@@ -52,11 +52,16 @@ namespace TreeViewer2.Tests
 			}
 		}
 
+		static TextBox Editor(FormAppSettings form)
+		{
+			return (TextBox)UiHelper.Field(UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1"), "_textBoxValue_Overlapped");
+		}
+
 		// Types the value into the row's editor and presses Enter, as a user edits a value.
 		internal static void EditValue(FormAppSettings form, string cmd, string value)
 		{
 			Select(form, cmd);
-			TextBox editor = (TextBox)UiHelper.Field(UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1"), "_textBoxValue_Overlapped");
+			TextBox editor = Editor(form);
 			editor.Text = value;
 			UiHelper.Raise(editor, "OnKeyPress", new KeyPressEventArgs((char)13));
 		}
@@ -86,6 +91,45 @@ namespace TreeViewer2.Tests
 			StringAssert.Contains("-in=a.fasta;", rows);
 			Assert.AreEqual("32", ValueOf("-maxiters"));
 			Assert.AreEqual("s1", ((Parameter)Saved().SetUpParameters["setup"]).Value);
+		}
+
+		[Test]
+		public void TypedValueAndPathWithoutEnterAreSavedOnOk()
+		{
+			Show(delegate(FormAppSettings form)
+			{
+				Select(form, "-maxiters");
+				Editor(form).Text = "8";
+				UiHelper.Find<TextBox>(form, "textBox_AppPath").Text = "/bin/other";
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.AreEqual("8", ValueOf("-maxiters"));
+			Assert.AreEqual("/bin/other", Saved().AppPath);
+		}
+
+		[Test]
+		public void EscapeInEditorUndoesCellAndKeepsDialogOpen()
+		{
+			bool open = false;
+			string cell = null;
+			DialogResult result = Show(delegate(FormAppSettings form)
+			{
+				Select(form, "-maxiters");
+				Editor(form).Text = "99";
+				UiHelper.PressKey(Editor(form), Keys.Escape);
+				UiHelper.WhenTrue(delegate { return true; }, delegate
+				{
+					open = form.Visible;
+					cell = List(form).SelectedItems[0].SubItems[1].Text;
+					UiHelper.Click(form, "button_OK");
+				});
+			});
+
+			Assert.IsTrue(open);
+			Assert.AreEqual("16", cell);
+			Assert.AreEqual(DialogResult.OK, result);
+			Assert.AreEqual("16", ValueOf("-maxiters"));
 		}
 
 		[Test]

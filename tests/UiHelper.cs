@@ -96,6 +96,19 @@ namespace TreeViewer2.Tests
 			return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 		}
 
+		/// <summary>
+		/// Presses a key in the control as the message loop does: the form's dialog keys, such as
+		/// its CancelButton, take it first, and the control gets the character only if they don't.
+		/// </summary>
+		public static void PressKey(Control control, Keys key)
+		{
+			Message down = Message.Create(control.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+			if (!control.PreProcessMessage(ref down))
+			{
+				Raise(control, "OnKeyPress", new KeyPressEventArgs((char)key));
+			}
+		}
+
 		public static void Raise(Control control, string method, EventArgs e)
 		{
 			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });

@@ -224,13 +224,14 @@ namespace TALLENEX.AppLauncher
 				{
 					// Two threads, one per stream. Each stream is read continuously so the child
 					// does not block on a full pipe while the other one is being read.
-					_stdOutReaderThread = new Thread(new ThreadStart(StdOutRead));
-					_stdOutReaderThread.Name = "stdout thread";
-					_stdOutReaderThread.Start();
+					// Run uses the locals, because Stop may clear the fields meanwhile.
+					Thread stdOutReader = _stdOutReaderThread = new Thread(new ThreadStart(StdOutRead));
+					stdOutReader.Name = "stdout thread";
+					stdOutReader.Start();
 
-					_stdErrorReaderThread = new Thread(new ThreadStart(StdErrorRead));
-					_stdErrorReaderThread.Name = "stderror thread";
-					_stdErrorReaderThread.Start();
+					Thread stdErrorReader = _stdErrorReaderThread = new Thread(new ThreadStart(StdErrorRead));
+					stdErrorReader.Name = "stderror thread";
+					stdErrorReader.Start();
 
 					// wait until the process ends
 					while (!_process.HasExited) 
@@ -239,8 +240,8 @@ namespace TALLENEX.AppLauncher
 					}
 
 					// Wait for the reader threads to finish
- 					_stdOutReaderThread.Join();
-					_stdErrorReaderThread.Join();
+					stdOutReader.Join();
+					stdErrorReader.Join();
 
 					// send notification to notify that we are at the end...
 					// The process is not closed, so ExitCode can still be read after Run.

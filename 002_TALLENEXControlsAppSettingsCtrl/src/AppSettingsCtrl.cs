@@ -621,12 +621,13 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 					this.listView1.Focus();
 					break;
 				}
-				// Escape restores the cell from the Parameter, whose value is still unchanged.
-				// _allowValueChange stays false so the next selection change leaves the value as
-				// it is.
+				// Escape restores the cell and the editor from the Parameter, whose value is still
+				// unchanged. _allowValueChange stays false so the next selection change leaves the
+				// value as it is.
 				case (char)27:
 				{
 					listView1.Items[_prevItemIndex].SubItems[1].Text = _prevParam.Value;
+					_textBoxValue_Overlapped.Text = _prevParam.Value;
 					_prevParam = null;
 					_textBoxValue_Overlapped.Visible = false;
 					label_Description.Text = "";

@@ -74,7 +74,6 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 			// FormAppSettings
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-			this.CancelButton = this.button_Cancel;
 			this.ClientSize = new System.Drawing.Size(400, 507);
 			this.Controls.Add(this.button_Cancel);
 			this.Controls.Add(this.button_OK);
@@ -98,10 +97,9 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 
 		private void button_OK_Click(object sender, System.EventArgs e)
 		{
-			if (appSettingsCtrl1.AreSettingsChanged)
-			{
-				appSettingsCtrl1.SaveSettings();
-			}
+			// Saved even when AreSettingsChanged is false: typed text without Enter and an edited
+			// path do not set it.
+			appSettingsCtrl1.SaveSettings();
 			this.DialogResult = DialogResult.OK;
 			this.Close();
 		}
