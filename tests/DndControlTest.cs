@@ -227,6 +227,30 @@ namespace TreeViewer2.Tests
 		}
 
 		[Test]
+		public void ToolbarWidthStaysWithinBounds()
+		{
+			WriteDnd("width", "((A:1,B:1):1,C:2);");
+			_dnd.LoadXmlTree(ConvertPath("width"));
+			Vertex ab = (Vertex)Root.ChildrenArray[0];
+			Vertex a = (Vertex)ab.ChildrenArray[0];
+
+			for (int i = 0; i < 15; i++)
+			{
+				PressToolButton(4);
+			}
+			Assert.Greater(a.StartX, ab.StartX);
+			Assert.Greater(ab.StartX, Root.StartX);
+
+			for (int i = 0; i < 120; i++)
+			{
+				PressToolButton(5);
+			}
+			int widest = _dnd.Properties.NormalWidth;
+			PressToolButton(5);
+			Assert.AreEqual(widest, _dnd.Properties.NormalWidth);
+		}
+
+		[Test]
 		public void SavePictureWritesZoomedPng()
 		{
 			WriteDnd("pic", "((A:1,B:1):1,C:2);");

@@ -117,9 +117,19 @@ namespace TreeViewer2.Tests
 		}
 
 		[Test]
-		public void StartWithDndConvertsAndShowsTree()
+		public void StartWithBareDndNameConvertsAndShowsTree()
 		{
-			Open(WriteTree());
+			string dnd = WriteTree();
+			string workingFolder = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = _dir;
+			try
+			{
+				Open(Path.GetFileName(dnd));
+			}
+			finally
+			{
+				Environment.CurrentDirectory = workingFolder;
+			}
 
 			string xml = Path.Combine(_dir, "tree.dndxml");
 			Assert.AreEqual("ArboDraw " + _dir + "\\tree.dndxml", _form.Text);
@@ -148,9 +158,11 @@ namespace TreeViewer2.Tests
 		}
 
 		[Test]
-		public void SaveAsPictureWritesZoomedPng()
+		public void SaveAsPictureAfterDisplaySettingsWritesZoomedTree()
 		{
 			Open(WriteTree());
+			UiHelper.WhenShown<FormViewerConfig>(delegate(FormViewerConfig dialog) { UiHelper.Click(dialog, "button_OK"); });
+			Menu("menuItem18").PerformClick();
 			string png = Path.Combine(_dir, "tree.png");
 			string size = null;
 			UiHelper.WhenShown<SaveAsPic>(delegate(SaveAsPic dialog)
@@ -169,6 +181,22 @@ namespace TreeViewer2.Tests
 			{
 				Assert.AreEqual(width, bmp.Width);
 				Assert.AreEqual(height, bmp.Height);
+				// The lines and labels drawn at zoom 2 reach into the right and lower halves.
+				int right = 0, bottom = 0;
+				for (int x = 0; x < width; x++)
+				{
+					for (int y = 0; y < height; y++)
+					{
+						Color pixel = bmp.GetPixel(x, y);
+						if (pixel.A == 255 && pixel.ToArgb() != Tree.Properties.BgColor.ToArgb())
+						{
+							right = Math.Max(right, x);
+							bottom = Math.Max(bottom, y);
+						}
+					}
+				}
+				Assert.Greater(right, width / 2);
+				Assert.Greater(bottom, height / 2);
 			}
 		}
 

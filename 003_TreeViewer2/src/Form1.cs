@@ -105,6 +105,8 @@ namespace TreeViewer2
 			dndControl1.Properties = Properties;
 
 			//fileName came at program initialization
+			// A relative name is made full, because the path is later split at its last '\' or '/'.
+			fileName = System.IO.Path.GetFullPath(fileName);
 			if (System.IO.File.Exists(fileName))
 			{
 				// Extensions are matched case-sensitively, so "tree.DND" is ignored. A path that
@@ -854,13 +856,12 @@ namespace TreeViewer2
 			DialogResult res = dlg.ShowDialog();
 			if(res == DialogResult.OK)
 			{
-				// The control and the form each get their own clone. Later LoadProperties calls,
-				// which mutate this.Properties, reach the control only through the explicit
-				// reassignment after a tree load.
+				// The control gets a clone, which UpdateDisplaySettings copies onto the options that
+				// the tree is drawn with; the form then shares those options with the control.
 				dndControl1.Properties = (PropertiesContainer)dlg.Properties.Clone();    
-				this.Properties = (PropertiesContainer)dlg.Properties.Clone();    			
 
 				dndControl1.UpdateDisplaySettings();
+				this.Properties = dndControl1.Properties;
 			}
 		}
 

@@ -294,7 +294,8 @@ namespace TALLENEX.Controls.DndControl
 		#endregion
 		/// <summary>
 		/// Copies each drawing option onto the inner control's options. ChangeFont runs last so the
-		/// new label font is applied.
+		/// new label font is applied. Properties is then the inner control's object again, so that
+		/// SavePicture sets the zoom on, and reads the size from, the options that the drawing uses.
 		/// </summary>
 		public void UpdateDisplaySettings() 
 		{
@@ -307,6 +308,7 @@ namespace TALLENEX.Controls.DndControl
 			innerDendrogramControl1.Properties.LineWidth = Properties.LineWidth;
 			innerDendrogramControl1.Properties.LineWidthSelected = Properties.LineWidthSelected;
 			innerDendrogramControl1.ChangeFont();
+			Properties = innerDendrogramControl1.Properties;
 		}
 
 		public void Reset() 

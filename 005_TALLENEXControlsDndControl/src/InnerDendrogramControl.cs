@@ -930,12 +930,11 @@ namespace TALLENEX.Controls.DndControl
 				return;
 			}
 			XScalingFactor += this.XScalingDelta;
-			// The limit is computed from the already-updated field, so this bound compares
-			// XScalingFactor with ten times itself and for positive values never takes effect. The
-			// same holds for the lower bound in DecreaseWidth.
-			if (XScalingFactor > 10*this.XScalingFactor)
+			// XScalingDelta is a tenth of the scale set at load or fit, so the width stays between
+			// a tenth (the lower bound in DecreaseWidth) and ten times that scale.
+			if (XScalingFactor > 100*this.XScalingDelta)
 			{
-				XScalingFactor = 10*this.XScalingFactor;
+				XScalingFactor = 100*this.XScalingDelta;
 			}
 
 			ComputeCoordinates();
@@ -950,9 +949,9 @@ namespace TALLENEX.Controls.DndControl
 				return;
 			}
 			XScalingFactor -= this.XScalingDelta;
-			if (XScalingFactor < 0.1*this.XScalingFactor)
+			if (XScalingFactor < this.XScalingDelta)
 			{
-				XScalingFactor = 0.1*this.XScalingFactor;
+				XScalingFactor = this.XScalingDelta;
 			}
 
 			ComputeCoordinates();
