@@ -61,6 +61,19 @@ namespace TreeViewer2.Tests
 			Assert.AreEqual(3, launcher.ExitCode);
 		}
 
+		[Test, Timeout(30000)]
+		public void RunWithoutListenersReadsOutputLargerThanPipe()
+		{
+			AppLauncher launcher = new AppLauncher();
+			launcher.ImmediateRunCmd("/bin/sh", "-c", "\"head -c 200000 /dev/zero; head -c 200000 /dev/zero >&2\"");
+
+			launcher.Run();
+
+			Assert.AreEqual(200000, launcher.GetStdOut().Length);
+			Assert.AreEqual(200000, launcher.GetStdError().Length);
+			Assert.AreEqual(0, launcher.ExitCode);
+		}
+
 		[Test]
 		public void EventModeStreamsLinesAndReportsExitCode()
 		{
@@ -181,6 +194,19 @@ namespace TreeViewer2.Tests
 			StringAssert.Contains("hello", output);
 			StringAssert.Contains("error line", output);
 			Assert.AreEqual(3, form.ExitCode);
+		}
+
+		[Test]
+		public void FormAppLauncherClosesOnExitWithOk()
+		{
+			FormAppLauncher form = new FormAppLauncher();
+			form.CloseFormOnAppExit = true;
+			ProgressEventArgs exit = null;
+			form.AppExit += delegate(object sender, ProgressEventArgs args) { exit = args; };
+			form.ImmediateRunCmd(Path.Combine(_dir, "args_test.sh"));
+
+			Assert.AreEqual(DialogResult.OK, form.RunModal());
+			Assert.AreEqual(3, exit.ExitCode);
 		}
 
 		[Test]

@@ -207,12 +207,41 @@ namespace TreeViewer2.Tests
 			{
 				Select(form, "-in");
 				UiHelper.Click(form, "button_Delete");
-				Assert.AreEqual(2, List(form).Items.Count);
+				Select(form, "setup");
+				UiHelper.Click(form, "button_Delete");
+				Assert.AreEqual(1, List(form).Items.Count);
 				UiHelper.Click(form, "button_OK");
 			});
 
 			Assert.IsNull(ValueOf("-in"));
+			Assert.IsNull(Saved().SetUpParameters["setup"]);
 			Assert.AreEqual("16", ValueOf("-maxiters"));
+		}
+
+		[Test]
+		public void ReloadDuringEditLeavesValuesUnchanged()
+		{
+			Show(delegate(FormAppSettings form)
+			{
+				Select(form, "-maxiters");
+				Editor(form).Text = "99";
+				UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1").LoadSettingsFromFile(_file, "tool");
+				Select(form, "-in");
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.AreEqual("16", ValueOf("-maxiters"));
+			Assert.AreEqual("a.fasta", ValueOf("-in"));
+		}
+
+		[Test]
+		public void ControlShowsGivenSettingsUnchanged()
+		{
+			AppSettingsCtrl ctrl = new AppSettingsCtrl(Saved());
+
+			Assert.AreEqual(3, UiHelper.Find<ListView>(ctrl, "listView1").Items.Count);
+			Assert.AreEqual("/bin/tool", UiHelper.Find<TextBox>(ctrl, "textBox_AppPath").Text);
+			Assert.IsFalse(ctrl.AreSettingsChanged);
 		}
 	}
 }

@@ -80,7 +80,7 @@ namespace TreeViewer2.Tests
 		[Test]
 		public void ConvertsClustalTreeWithFastaAnnotations()
 		{
-			File.WriteAllText(Path.Combine(_dir, "set.fasta"), ">seqA protein alpha\nMKT\n>seqB beta\nMKA\n>seqC\nMKC\n");
+			File.WriteAllText(Path.Combine(_dir, "set.fasta"), ">seqA protein alpha\nMKT\n>seqB beta\nMKA\n>seqC\nMKC\n> seqD delta\nMKD\n> seqE\nMKE\n");
 			XmlDocument doc = Convert(WriteDnd("set", Newick));
 
 			XmlNodeList leaves = doc.SelectNodes("//node[@id]");
@@ -91,6 +91,7 @@ namespace TreeViewer2.Tests
 			Assert.AreEqual(">seqA\r\nprotein alpha", seqA.SelectSingleNode("annotation").InnerText);
 			Assert.AreEqual("-0.04545", ((XmlElement)doc.SelectSingleNode("//node[@id='seqC']")).GetAttribute("length"));
 			Assert.AreEqual("seqC", doc.SelectSingleNode("//node[@id='seqC']/annotation").InnerText);
+			Assert.AreEqual("> seqD\r\ndelta", doc.SelectSingleNode("//node[@id='seqD']/annotation").InnerText);
 			Assert.AreEqual("0.20000", ((XmlElement)doc.SelectSingleNode("/dnd/node/node[1]")).GetAttribute("length"));
 
 			_dnd.LoadXmlTree(Path.Combine(_dir, "set.dndxml"));
@@ -105,6 +106,9 @@ namespace TreeViewer2.Tests
 			XmlDocument doc = Convert(WriteDnd("plain", "(x:1,y:2);"));
 			Assert.AreEqual("x", doc.SelectSingleNode("//node[@id='x']/annotation").InnerText);
 			Assert.AreEqual("y", doc.SelectSingleNode("//node[@id='y']/annotation").InnerText);
+			doc = Convert(WriteDnd("rooted", "(x:1,y:2):0.5;"));
+			Assert.AreEqual("0.5", ((XmlElement)doc.SelectSingleNode("/dnd/node")).GetAttribute("length"));
+			Assert.AreEqual("2", ((XmlElement)doc.SelectSingleNode("//node[@id='y']")).GetAttribute("length"));
 
 			Assert.Catch(delegate { Convert(WriteDnd("bad", "(x:1,y")); });
 		}

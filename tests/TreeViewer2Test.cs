@@ -225,6 +225,28 @@ namespace TreeViewer2.Tests
 			Assert.AreEqual("4", ((XmlElement)new XmlDocumentLoader(_config).Doc.SelectSingleNode("doc/dnd/properties/line_width")).GetAttribute("width"));
 		}
 
+		[Test]
+		public void LoadDefaultFromBadConfigGivesErrorMessage()
+		{
+			Open(WriteTree());
+			string caption = null;
+			UiHelper.WhenShown<FormViewerConfig>(delegate(FormViewerConfig dialog)
+			{
+				File.WriteAllText(_config, "not xml");
+				UiHelper.WhenShown<Form>(delegate(Form box)
+				{
+					caption = box.Text;
+					box.Close();
+				});
+				UiHelper.Click(dialog, "button_Default");
+				UiHelper.Click(dialog, "button_Cancel");
+			});
+
+			Menu("menuItem18").PerformClick();
+
+			Assert.AreEqual("Error opening file", caption);
+		}
+
 		FormSequenceSet AnswerSequenceSet(string text)
 		{
 			FormSequenceSet shown = null;

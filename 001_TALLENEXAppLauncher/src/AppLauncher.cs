@@ -3,6 +3,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace TALLENEX.AppLauncher 
 {
@@ -32,7 +33,7 @@ namespace TALLENEX.AppLauncher
 	/// <summary>
 	/// Runs one external process. Whether listeners are attached to Progress when Run starts
 	/// decides the mode. With listeners, output is streamed line by line through events. Without
-	/// them, output stays in the redirected streams for GetStdOut and GetStdError.
+	/// them, Run reads the whole output while it waits, and keeps it for GetStdOut and GetStdError.
 	/// </summary>
 	public class AppLauncher
 	{
@@ -51,8 +52,8 @@ namespace TALLENEX.AppLauncher
 		// handling of stdin and stdout
 		protected Process _process;
 		protected ProcessStartInfo _processInfo;
-		protected StreamReader _stdOut;
-		protected StreamReader _stdError;
+		protected TextReader _stdOut;
+		protected TextReader _stdError;
 		protected Thread _currentThread;
 
 		// command line parameters for the engine process
@@ -208,6 +209,10 @@ namespace TALLENEX.AppLauncher
 				_processInfo.Arguments = _cmdParameters;
 				_tBuffer = "";
 				// Clean the old object before we run the process again
+				if (_process != null)
+				{
+					_process.Close();
+				}
 				_process = null;
 				// Start the process.
 				_process = Process.Start(_processInfo);
@@ -249,14 +254,19 @@ namespace TALLENEX.AppLauncher
 				}
 				else 
 				{
-					// otherwise just wait until process ends.
+					// otherwise just wait until process ends. Both streams are read meanwhile, so
+					// the child does not block on a full pipe, and the readers then hold the text.
+					Task<string> stdOutText = _stdOut.ReadToEndAsync();
+					Task<string> stdErrorText = _stdError.ReadToEndAsync();
 					_process.WaitForExit();	
+					_stdOut = new StringReader(stdOutText.Result);
+					_stdError = new StringReader(stdErrorText.Result);
 				}
 			}
 			catch (System.Threading.ThreadAbortException) 
 			{
 				// wait till  process ends
-				if (!_process.HasExited) 
+				if (_process != null && !_process.HasExited) 
 				{	
 					// Kill, then WaitForExit, so that the process has really ended before the
 					// readers are aborted.
@@ -435,8 +445,8 @@ namespace TALLENEX.AppLauncher
 		//! After running the app, we can get the program output by calling this
 		public virtual string GetStdOut() 
 		{
-			// Blocks until the child closes its output. In event mode, the stream has already been
-			// drained and closed.
+			// Without listeners, Run has read the whole output. In event mode, the stream has
+			// already been drained.
 			string s = _stdOut.ReadToEnd();
 			return s;
 		}

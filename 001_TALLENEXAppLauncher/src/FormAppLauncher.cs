@@ -153,14 +153,15 @@ namespace TALLENEX.AppLauncher {
 			}
 
 			if (args.IsComplete) {
-				// The form is closing, so the return skips the "Done" state updates.
+				// AppFinished is set first, so that closing keeps the OK result. The form is
+				// closing, so the return skips the "Done" state updates.
+				AppFinished = true;
 				if (CloseFormOnAppExit) {
 					this.DialogResult = DialogResult.OK;
 					this.Close();
 					RaiseAppExitEvent(args);
 					return;
 				}
-				AppFinished = true;
 				button_Stop.Text = "Done";
 				button_Run.Visible = false;
 				pictureBox1.Visible = false;
@@ -185,9 +186,11 @@ namespace TALLENEX.AppLauncher {
 
 		/// <summary>
 		/// The worker starts before ShowDialog blocks, and the return value is the DialogResult set
-		/// on close.
+		/// on close. The handle is created first, so that the worker's progress can be posted
+		/// before the form is shown.
 		/// </summary>
 		public DialogResult RunModal() {
+			CreateHandle();
 			Run();
 			ShowDialog();
 			return DialogResult;

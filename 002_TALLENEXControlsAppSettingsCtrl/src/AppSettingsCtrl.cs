@@ -92,7 +92,7 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 
 			this.SetUpOverlappedCtrls();
 
-			
+			this.LoadSettings(appSettings);
 			
 		}
 
@@ -129,6 +129,10 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 		{
 			listView1.Clear();
 			this.SetupList();
+
+			_textBoxValue_Overlapped.Visible = false;
+			_button_Browse.Visible = false;
+			_prevParam = null;
 		
 			_settingsFileName = settingsFileName;
 			_appName = appName;
@@ -163,10 +167,12 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 
 		/// <summary>
 		/// Both tables are keyed by the command string and hold Parameter values. Each row's Tag
-		/// holds its Parameter, and edits write back through the Tag.
+		/// holds its Parameter, and edits write back through the Tag. The shown settings are the
+		/// ones that the control edits and saves.
 		/// </summary>
 		public void LoadSettings(AppSettings appSettings)
 		{
+			_appSettings = appSettings;
 			this.label_AppName.Text = appSettings.AppName;
 			this.textBox_AppPath.Text = appSettings.AppPath;
 
@@ -767,13 +773,16 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 		}
 
 		/// <summary>
-		/// This runs when InitializeComponent sets the designer text, before _appSettings is
-		/// assigned.
+		/// Loading sets the text to the path that the settings already hold, which is no change.
 		/// </summary>
 		private void textBox_AppPath_TextChanged(object sender, System.EventArgs e)
 		{
-			_appSettings.AppPath = textBox_AppPath.Text;
-			this.button_SaveSettings.Enabled = true;
+			if(_appSettings.AppPath != textBox_AppPath.Text)
+			{
+				_appSettings.AppPath = textBox_AppPath.Text;
+				this.AreSettingsChanged = true;
+				this.button_SaveSettings.Enabled = true;
+			}
 		}
 	}
 }

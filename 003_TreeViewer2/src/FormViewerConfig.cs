@@ -659,6 +659,11 @@ namespace TreeViewer2
             {
                 g.DrawRectangle(penSel, 60, 7, 30, 15);
             }
+
+            brush.Dispose();
+            pen.Dispose();
+            penSel.Dispose();
+            sb.Dispose();
         }
 
         private void numericUpDown_LineWidth_ValueChanged(object sender, System.EventArgs e)
@@ -809,7 +814,7 @@ namespace TreeViewer2
             }
             catch (Exception)
             {
-                // eat error
+                MessageBox.Show(this, "!!! There was an error saving the default settings into config.xml.", "Error saving file", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -819,9 +824,16 @@ namespace TreeViewer2
             doc.XmlResolver = null;
             string cfgFile;
             cfgFile = Application.StartupPath + "\\config.xml";
-            doc.Load(cfgFile);
+            try
+            {
+                doc.Load(cfgFile);
 
-            LoadProperties(doc);
+                LoadProperties(doc);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show(this, "!!! There was an error loading the default settings from config.xml.", "Error opening file", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
             DisplayProperties();
             
         }

@@ -332,15 +332,23 @@ namespace TALLENEX.Controls.DndControl
 			PaintEventArgs pe = new PaintEventArgs(g, new Rectangle());
 
 			// The export zoom is set on Properties.ZoomFactor only for the Capture call. The
-			// previous value is restored after saving, and Invalidate repaints at that zoom.
+			// previous value is restored after saving, even when saving fails, and Invalidate
+			// repaints at that zoom.
 			double tmpZoomFactor = Properties.ZoomFactor;
 			Properties.ZoomFactor = zoom; 
-			innerDendrogramControl1.Capture(this, pe);
+			try
+			{
+				innerDendrogramControl1.Capture(this, pe);
 
-			bmp.Save(fileNameAndPath, ImageFormat.Png);
-
-			// bring it bcl to the previous state
-			Properties.ZoomFactor = tmpZoomFactor; 
+				bmp.Save(fileNameAndPath, ImageFormat.Png);
+			}
+			finally
+			{
+				// bring it bcl to the previous state
+				Properties.ZoomFactor = tmpZoomFactor; 
+				g.Dispose();
+				bmp.Dispose();
+			}
 			Invalidate();
 		}
 

@@ -584,9 +584,10 @@ namespace TALLENEX.Controls.DndControl
 			LeafStats leafStats = new LeafStats();
 			if (node.ChildrenArray.Count != 0)
 			{
-				// A branch's FirstLeafIndex is not reset before the minimum is taken, so an old
+				// A branch's FirstLeafIndex is reset before the minimum is taken, so no old
 				// smaller value carries over.
 				node.NoOfLeaves = 0;
+				node.FirstLeafIndex = int.MaxValue;
 
 				foreach (Vertex child in node.ChildrenArray)
 				{
@@ -721,6 +722,7 @@ namespace TALLENEX.Controls.DndControl
 				{
 					components.Dispose();
 				}
+				_g.Dispose();
 			}
 			base.Dispose(disposing);
 		}
@@ -766,17 +768,20 @@ namespace TALLENEX.Controls.DndControl
 				SolidBrush solidBrush = new SolidBrush(bgColor);
 				g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 				g.FillRectangle(solidBrush, 0, 0, offscreenWidth, offscreenHeight);
+				solidBrush.Dispose();
 				return;
 			}
 
 			SolidBrush solidBrush2 = new SolidBrush(Properties.BgColor);
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 			g.FillRectangle(solidBrush2, 0, 0, offscreenWidth, offscreenHeight);
+			solidBrush2.Dispose();
 
 			if (Properties.DrawFrame)
 			{
 				Pen framePen = new Pen(Properties.FrameColor);
 				g.DrawRectangle(framePen, 0, 0, offscreenWidth-1, offscreenHeight-1);
+				framePen.Dispose();
 			}
 
 			RaiseNodeDrawEvent(e.Graphics, offscreenWidth, offscreenHeight);

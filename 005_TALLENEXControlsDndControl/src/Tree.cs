@@ -93,8 +93,11 @@ namespace TALLENEX.Controls.DndControl
                         else
 						{
 							int idx2 = line.IndexOf(" ",idx+1);
-							seq = line.Substring(0,idx2-idx);
-							annot = line.Substring(idx2+1);
+							if (idx2!=-1)
+							{
+								seq = line.Substring(0,idx2);
+								annot = line.Substring(idx2+1);
+							}
 						}
 
 
@@ -249,7 +252,7 @@ namespace TALLENEX.Controls.DndControl
 				{
 					i++;
 					c = _newickString[index +i];
-				}while (c != ',' && c!=')');
+				}while (c != ',' && c!=')' && c!=';');
 
 				string bl = _newickString.Substring(index+1, i-1);
 				index += i;

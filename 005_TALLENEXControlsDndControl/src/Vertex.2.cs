@@ -54,6 +54,9 @@ namespace TALLENEX.Controls.DndControl
 
             if(Parent==null)
             {
+                font.Dispose();
+                myPen.Dispose();
+                solidBlackBrush.Dispose();
                 return;
             }
 
@@ -87,6 +90,9 @@ namespace TALLENEX.Controls.DndControl
                     g.DrawString(drawString, font, solidBlackBrush, (float)(Properties.ZoomFactor * Parent.StartX), (float)((StartY - Properties.LabelFont.Height)*Properties.ZoomFactor));
                 }
             }           
+            font.Dispose();
+            myPen.Dispose();
+            solidBlackBrush.Dispose();
 		}
 		
 		public override void LeftClick(MouseEventArgs e)
@@ -181,6 +187,9 @@ namespace TALLENEX.Controls.DndControl
 					}
 				}
 			}
+			font.Dispose();
+			myPen.Dispose();
+			solidBlackBrush.Dispose();
 		}
 	}
 }

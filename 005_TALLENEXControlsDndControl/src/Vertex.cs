@@ -121,6 +121,7 @@ namespace TALLENEX.Controls.DndControl
 							ParentControl.UpdateLabel(Label);
 						}
 					}
+					clForm.Dispose();
 				}
 			}
 		}
