@@ -97,8 +97,7 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 
 		private void button_OK_Click(object sender, System.EventArgs e)
 		{
-			// Saved even when AreSettingsChanged is false: typed text without Enter and an edited
-			// path do not set it.
+			// Saved even when AreSettingsChanged is false: typed text without Enter does not set it.
 			appSettingsCtrl1.SaveSettings();
 			this.DialogResult = DialogResult.OK;
 			this.Close();
