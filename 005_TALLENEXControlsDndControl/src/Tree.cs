@@ -36,6 +36,8 @@ namespace TALLENEX.Controls.DndControl
 		{
 			StreamReader sr = new StreamReader(fileName);
 			String line;
+			// Closes the file also when a repeated key makes Add throw.
+			using (sr)
 			while ((line=sr.ReadLine())!=null)
 			{
 				line = line.Replace("\n","");
