@@ -46,6 +46,7 @@ namespace TALLENEX.Controls.DndControl
 		protected Vertex _rootVertex;
 		protected double _minBranchLength;
 		protected Graphics _g;
+		protected Bitmap _offScreenBitmap;
 
 		protected ToolTip AnnotationTip;
 
@@ -60,8 +61,8 @@ namespace TALLENEX.Controls.DndControl
 			this.SetStyle(ControlStyles.UserPaint, true);
 			this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
 
-			Bitmap offScreenBitmap = new Bitmap(300, 300);
-			_g = Graphics.FromImage(offScreenBitmap);
+			_offScreenBitmap = new Bitmap(300, 300);
+			_g = Graphics.FromImage(_offScreenBitmap);
 
 			InitializeComponent();
 			
@@ -723,6 +724,7 @@ namespace TALLENEX.Controls.DndControl
 					components.Dispose();
 				}
 				_g.Dispose();
+				_offScreenBitmap.Dispose();
 			}
 			base.Dispose(disposing);
 		}
