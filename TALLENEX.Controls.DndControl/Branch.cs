@@ -34,29 +34,29 @@ namespace TALLENEX.Controls.DndControl
 			
 			Graphics g=e.g;
 			Pen myPen;
-			SolidBrush solidBlackBrush;
+			SolidBrush solidBrush;
 			Font font=new Font(Properties.LabelFont.FontFamily,(float)(Properties.LabelFont.Size*Properties.ZoomFactor),Properties.LabelFont.Style);
 
             if (IsSelected)
             {
                 myPen = new Pen(ColorSelected, (float)(Properties.LineWidthSelected * Properties.ZoomFactor));
-                solidBlackBrush = new SolidBrush(ColorSelected);
+                solidBrush = new SolidBrush(ColorSelected);
             }
 			else
             {
                 myPen = new Pen(Properties.LineColor, (float)(Properties.LineWidth * Properties.ZoomFactor));
-                solidBlackBrush = new SolidBrush(Properties.LineColor);
+                solidBrush = new SolidBrush(Properties.LineColor);
             }
 			
             //draw filled ellipse on inner node
-            g.FillEllipse(solidBlackBrush, (int)(Properties.ZoomFactor * (StartX - Properties.CircleRadius * Properties.LineWidth)), (int)(Properties.ZoomFactor * (StartY - Properties.CircleRadius * Properties.LineWidth)), (int)(Properties.ZoomFactor * 2.0 * Properties.CircleRadius * Properties.LineWidth), (int)(Properties.ZoomFactor * 2.0 * Properties.CircleRadius * Properties.LineWidth));
+            g.FillEllipse(solidBrush, (int)(Properties.ZoomFactor * (StartX - Properties.CircleRadius * Properties.LineWidth)), (int)(Properties.ZoomFactor * (StartY - Properties.CircleRadius * Properties.LineWidth)), (int)(Properties.ZoomFactor * 2.0 * Properties.CircleRadius * Properties.LineWidth), (int)(Properties.ZoomFactor * 2.0 * Properties.CircleRadius * Properties.LineWidth));
 			//draw inner horizontal line from inner node
 
             if(Parent==null)
             {
                 font.Dispose();
                 myPen.Dispose();
-                solidBlackBrush.Dispose();
+                solidBrush.Dispose();
                 return;
             }
 
@@ -75,7 +75,7 @@ namespace TALLENEX.Controls.DndControl
                     string drawString = string.Format("{0:0.00}", DistToParent);
                     // Below the parent, the distance text starts at the arm's height, so it hangs
                     // under the arm.
-                    g.DrawString(drawString, font, solidBlackBrush, (float)(Parent.StartX * Properties.ZoomFactor), (float)(StartY * Properties.ZoomFactor));
+                    g.DrawString(drawString, font, solidBrush, (float)(Parent.StartX * Properties.ZoomFactor), (float)(StartY * Properties.ZoomFactor));
                 }
             }
             else
@@ -87,12 +87,12 @@ namespace TALLENEX.Controls.DndControl
                     string drawString = string.Format("{0:0.00}", DistToParent);
                     // Above the parent, the text is lifted one unzoomed font height, so it sits
                     // over the arm.
-                    g.DrawString(drawString, font, solidBlackBrush, (float)(Properties.ZoomFactor * Parent.StartX), (float)((StartY - Properties.LabelFont.Height)*Properties.ZoomFactor));
+                    g.DrawString(drawString, font, solidBrush, (float)(Properties.ZoomFactor * Parent.StartX), (float)((StartY - Properties.LabelFont.Height)*Properties.ZoomFactor));
                 }
             }           
             font.Dispose();
             myPen.Dispose();
-            solidBlackBrush.Dispose();
+            solidBrush.Dispose();
 		}
 		
 		public override void LeftClick(MouseEventArgs e)

@@ -21,7 +21,7 @@ namespace TALLENEX.Controls.DndControl
 		private System.Windows.Forms.ImageList imageList1;
 		private System.Windows.Forms.ToolBarButton WidthPlus;
 		private System.Windows.Forms.ToolBarButton WidthMinus;
-		private System.Windows.Forms.ToolBarButton HeigthMinus;
+		private System.Windows.Forms.ToolBarButton HeightMinus;
 		private System.Windows.Forms.ToolBarButton HeightPlus;
 		private System.Windows.Forms.ToolBarButton ZoomMinus;
 		private System.Windows.Forms.ToolBarButton ZoomPlus;
@@ -66,9 +66,8 @@ namespace TALLENEX.Controls.DndControl
 			// In case we have already loaded another tree
 			// propertis should be transferred to it.
 			innerDendrogramControl1.Properties = Properties;
-			// Button 12 is ShowDistances because of its place in the toolBar1 AddRange list. A
-			// newly loaded tree shows the toggle released. Moving a button changes this index.
-			toolBar1.Buttons[12].Pushed = false;
+			// A newly loaded tree shows the ShowDistances toggle released.
+			ShowDistances.Pushed = false;
 
 			// Loading tree
 			innerDendrogramControl1.LoadTree( fileNameAndPath );
@@ -112,7 +111,7 @@ namespace TALLENEX.Controls.DndControl
 			this.WidthMinus = new System.Windows.Forms.ToolBarButton();
 			this.WidthPlus = new System.Windows.Forms.ToolBarButton();
 			this.FitWidth = new System.Windows.Forms.ToolBarButton();
-			this.HeigthMinus = new System.Windows.Forms.ToolBarButton();
+			this.HeightMinus = new System.Windows.Forms.ToolBarButton();
 			this.HeightPlus = new System.Windows.Forms.ToolBarButton();
 			this.ZoomMinus = new System.Windows.Forms.ToolBarButton();
 			this.ZoomPlus = new System.Windows.Forms.ToolBarButton();
@@ -140,7 +139,7 @@ namespace TALLENEX.Controls.DndControl
 																						 this.WidthMinus,
 																						 this.WidthPlus,
 																						 this.FitWidth,
-																						 this.HeigthMinus,
+																						 this.HeightMinus,
 																						 this.HeightPlus,
 																						 this.ZoomMinus,
 																						 this.ZoomPlus,
@@ -190,10 +189,10 @@ namespace TALLENEX.Controls.DndControl
 			this.FitWidth.ImageIndex = 6;
 			this.FitWidth.ToolTipText = "Fit To Window Width";
 			// 
-			// HeigthMinus
+			// HeightMinus
 			// 
-			this.HeigthMinus.ImageIndex = 7;
-			this.HeigthMinus.ToolTipText = "Decrease Height";
+			this.HeightMinus.ImageIndex = 7;
+			this.HeightMinus.ToolTipText = "Decrease Height";
 			// 
 			// HeightPlus
 			// 
@@ -344,7 +343,7 @@ namespace TALLENEX.Controls.DndControl
 			}
 			finally
 			{
-				// bring it bcl to the previous state
+				// bring it back to the previous state
 				Properties.ZoomFactor = tmpZoomFactor; 
 				g.Dispose();
 				bmp.Dispose();

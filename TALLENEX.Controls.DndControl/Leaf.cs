@@ -29,21 +29,21 @@ namespace TALLENEX.Controls.DndControl
 			Font font=new Font(Properties.LabelFont.FontFamily,(float)(Properties.LabelFont.Size*Properties.ZoomFactor),Properties.LabelFont.Style);
 			Graphics g=e.g;
 			Pen myPen;
-			SolidBrush solidBlackBrush;
+			SolidBrush solidBrush;
 			if(IsSelected)
 			{
                 myPen = new Pen(ColorSelected,(float)(Properties.LineWidthSelected*Properties.ZoomFactor));
-                solidBlackBrush = new SolidBrush(ColorSelected);
+                solidBrush = new SolidBrush(ColorSelected);
 			}
 			else
             {
                 myPen = new Pen(Properties.LineColor, (float)(Properties.LineWidth * Properties.ZoomFactor));
-                solidBlackBrush = new SolidBrush(Properties.LineColor);
+                solidBrush = new SolidBrush(Properties.LineColor);
             }			
 
 			// Text is vertically centred on the leaf's row, using a half height that is not
 			// rounded.
-			g.DrawString(Label,font,solidBlackBrush,(float)(StartX*Properties.ZoomFactor),(float)((StartY-Properties.LabelFont.Height/2.0)*Properties.ZoomFactor));
+			g.DrawString(Label,font,solidBrush,(float)(StartX*Properties.ZoomFactor),(float)((StartY-Properties.LabelFont.Height/2.0)*Properties.ZoomFactor));
 			
 			if(IsSelected && Properties.DrawSelectionBoxes)
 			{
@@ -60,7 +60,7 @@ namespace TALLENEX.Controls.DndControl
 					if(Properties.DisplayDistances)
 					{
 						string drawString=string.Format("{0:0.00}",DistToParent);
-						g.DrawString(drawString,font,solidBlackBrush,(float)(Parent.StartX*Properties.ZoomFactor),(float)(StartY*Properties.ZoomFactor));
+						g.DrawString(drawString,font,solidBrush,(float)(Parent.StartX*Properties.ZoomFactor),(float)(StartY*Properties.ZoomFactor));
 					}
 				}
 				else
@@ -70,13 +70,13 @@ namespace TALLENEX.Controls.DndControl
 					if(Properties.DisplayDistances)
 					{
 						string drawString=string.Format("{0:0.00}",DistToParent);
-						g.DrawString(drawString,font,solidBlackBrush,(float)(Parent.StartX*Properties.ZoomFactor),(float)((StartY-Properties.LabelFont.Height)*Properties.ZoomFactor));
+						g.DrawString(drawString,font,solidBrush,(float)(Parent.StartX*Properties.ZoomFactor),(float)((StartY-Properties.LabelFont.Height)*Properties.ZoomFactor));
 					}
 				}
 			}
 			font.Dispose();
 			myPen.Dispose();
-			solidBlackBrush.Dispose();
+			solidBrush.Dispose();
 		}
 	}
 }

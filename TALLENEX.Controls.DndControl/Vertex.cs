@@ -25,7 +25,7 @@ namespace TALLENEX.Controls.DndControl
 		public double StartX;
 		public double StartY;
 		public int Width;
-		public int Heigth;
+		public int Height;
 		public string UnirefID;
 		public string Label;
 		public PropertiesContainer Properties;
