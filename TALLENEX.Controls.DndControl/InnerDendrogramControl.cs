@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Collections;
 using System.ComponentModel;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -66,11 +65,7 @@ namespace TALLENEX.Controls.DndControl
 
 			InitializeComponent();
 			
-			Type toolTipType = typeof(ToolTip);
-			AnnotationTip = (ToolTip)Activator.CreateInstance(toolTipType);
-
-			MethodInfo mi = toolTipType.GetMethod("SetBkColor");
-			MemberInfo[] di = toolTipType.GetMember("BackColor");
+			AnnotationTip = new ToolTip();
 
 			AnnotationTip.InitialDelay = 10;
 			AnnotationTip.AutoPopDelay = 10000;
@@ -447,16 +442,16 @@ namespace TALLENEX.Controls.DndControl
 
 			if (xmlNode.Attributes["id"] != null)
 			{
-				treeNode.UnirefID = xmlNode.Attributes["id"].Value.ToString();
+				treeNode.UnirefID = xmlNode.Attributes["id"].Value;
 			}
 
 			if (xmlNode.Attributes["label"] != null)
 			{
-				treeNode.Label = xmlNode.Attributes["label"].Value.ToString();
+				treeNode.Label = xmlNode.Attributes["label"].Value;
 			}
 			else if (xmlNode.Attributes["id"] != null)
 			{
-				treeNode.Label = xmlNode.Attributes["id"].Value.ToString();
+				treeNode.Label = xmlNode.Attributes["id"].Value;
 			}
 
 			// examine ' annotation ' element
@@ -818,10 +813,9 @@ namespace TALLENEX.Controls.DndControl
 			}
 			if ((Control.ModifierKeys & Keys.Alt) != 0)            // zooming with alt key
 			{
-				int delta = (int)e.Delta;
 				// A standard wheel notch (Delta 120) changes the zoom by 0.1; zoom is kept between
 				// 1.0 and 5.0.
-				double zoomDelta = (double)delta/1200;
+				double zoomDelta = (double)e.Delta/1200;
 				Properties.ZoomFactor += zoomDelta;
 
 				if (Properties.ZoomFactor < 1.0) 

@@ -31,8 +31,6 @@ namespace TALLENEX.Controls.DndControl
 
 		public PropertiesContainer()
 		{
-			// Reads the font height once; the value is not stored.
-			int fontHeight = LabelFont.Height;
 		}
 
 
