@@ -46,22 +46,21 @@ namespace TALLENEX.Controls.DndControl
 				{
 					// ">csp P45379/103 - EXODEOXYRIBONUCLEASE VII SMALL SUBUNIT (EXODEOXYRIBONUCL" ?
 
-					String annota = line;
 					// seqId:
 					String seqId;
-					String[] tmp1 = annota.Split(' ');
+					String[] words = line.Split(' ');
 					if (line[1]!=' ')
 					{
-						seqId = tmp1[0];
+						seqId = words[0];
 					}
 					else
 					{
 						seqId="";
 						int i=0;
-						for (i=1;i<tmp1.Length;i++)
-							if (tmp1[i]!="")
+						for (i=1;i<words.Length;i++)
+							if (words[i]!="")
 							{
-								seqId = tmp1[i];
+								seqId = words[i];
 								break;
 							}
 					}
@@ -120,10 +119,10 @@ namespace TALLENEX.Controls.DndControl
 		public void ConvertToXml(String fileNameAndPath) 
 		{
 			Func	aux = new Func();
-			SplitFNameAndPath split1 = aux.SplitFilePath(fileNameAndPath);
+			SplitFNameAndPath split = aux.SplitFilePath(fileNameAndPath);
 
 			// read sequences from the corresponding .fasta file (if exists) to update annot for nodes
-			String seqFileName = split1.Path+@"\"+split1.NameRoot+".fasta";
+			String seqFileName = split.Path+@"\"+split.NameRoot+".fasta";
 			// Annotations come from a .fasta file with the same name root in the same folder.
 			// Without that file, each leaf's annotation is its own label.
 			if (File.Exists(seqFileName))
@@ -148,7 +147,7 @@ namespace TALLENEX.Controls.DndControl
 
 			// Creating a new Xml file: 
 			//( NAME    = NameRoot(fileNameAndPath) + ".dndxml"; PATH = fileNameAndPath.Path;
-			String xmlFileName = split1.Path+@"\"+split1.NameRoot+".dndxml";
+			String xmlFileName = split.Path+@"\"+split.NameRoot+".dndxml";
 			// Writes a stub holding only the "dnd" root, then reads it back. Any existing .dndxml
 			// with this name is overwritten. Close ends the open element.
 			XmlTextWriter newXmlDoc    = new XmlTextWriter(xmlFileName, System.Text.Encoding.UTF8);
