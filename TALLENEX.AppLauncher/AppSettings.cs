@@ -145,17 +145,17 @@ namespace TALLENEX.AppLauncher
 			AppPath = xAppPath.InnerText;
 			
 			// setup parameters
-			XmlNodeList parameterNodeList = appSettings.SelectNodes("SetUpParameters/param");
-			if (parameterNodeList.Count != 0) 
+			XmlNodeList setUpNodeList = appSettings.SelectNodes("SetUpParameters/param");
+			if (setUpNodeList.Count != 0) 
 			{
-				LoadParamsFromXmlToHash(parameterNodeList, SetUpParameters);
+				LoadParamsFromXmlToHash(setUpNodeList, SetUpParameters);
 			}
 			
 			// command line parameters
-			XmlNodeList setupNodeList = appSettings.SelectNodes("CmdParameters/param");
-			if (setupNodeList.Count != 0) 
+			XmlNodeList cmdNodeList = appSettings.SelectNodes("CmdParameters/param");
+			if (cmdNodeList.Count != 0) 
 			{
-				LoadParamsFromXmlToHash(setupNodeList, CmdParameters);
+				LoadParamsFromXmlToHash(cmdNodeList, CmdParameters);
 			}
 		}
 		
@@ -176,7 +176,7 @@ namespace TALLENEX.AppLauncher
 			XmlDocument doc = new XmlDocument();
 			
 			// append XML preamble
-			XmlProcessingInstruction xmlNode = (XmlProcessingInstruction)doc.CreateProcessingInstruction("xml", "version='1.0' encoding='UTF-8'");
+			XmlProcessingInstruction xmlNode = doc.CreateProcessingInstruction("xml", "version='1.0' encoding='UTF-8'");
 			doc.AppendChild(xmlNode);
 			
 			// create root node
