@@ -338,8 +338,7 @@ namespace TALLENEX.AppLauncher
 		//! Stop() method. It is called from other thread to signal that we want to cancel the 
 		//! job what we are doing. All clients should know this way how to stop the operation 
 		//! they are currently doing.
-		public virtual void Stop(
-			) 
+		public virtual void Stop() 
 		{
 			// Requires that Run has started a process, because _process is null before that.
 			if (!_process.HasExited)
@@ -447,14 +446,12 @@ namespace TALLENEX.AppLauncher
 		{
 			// Without listeners, Run has read the whole output. In event mode, the stream has
 			// already been drained.
-			string s = _stdOut.ReadToEnd();
-			return s;
+			return _stdOut.ReadToEnd();
 		}
 
 		public virtual string GetStdError()
 		{
-			string s = _stdError.ReadToEnd();
-			return s;
+			return _stdError.ReadToEnd();
 		}
 
 		public virtual void Dispose() 

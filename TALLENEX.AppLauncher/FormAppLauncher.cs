@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using TALLENEX.AppLauncher;
 
 #endregion
 
@@ -15,19 +14,19 @@ namespace TALLENEX.AppLauncher {
 	/// </summary>
 	public class FormAppLauncher : System.Windows.Forms.Form {
 
-		#region Structures
+		#region Events
 
 		public delegate void AppExitEventHandler(object sender, ProgressEventArgs args);
 
 		#endregion
 
-		#region Methods and Delegates
+		#region Delegates
 
 		protected delegate void UpdateTextBoxDelegateFunc(ProgressEventArgs args);
 
 		#endregion
 
-		#region Nested Types
+		#region Controls
 
 		private System.Windows.Forms.Button button_Stop;
 		private System.Windows.Forms.PictureBox pictureBox1;
@@ -122,7 +121,6 @@ namespace TALLENEX.AppLauncher {
 			button_Stop.Text = "Stop";
 			button_Run.Enabled = false;
 
-			button_Stop.Text = "Stop";
 			pictureBox1.Visible = true;
 			groupBox_Time.Visible = true;
 			label_Time.Visible = true;
