@@ -50,7 +50,7 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 			_textBoxValue_Overlapped.Font = new Font("Microsoft Sans Serif",8.25f,FontStyle.Bold);
 			_textBoxValue_Overlapped.TabStop = true;
 			_textBoxValue_Overlapped.TabIndex = 3;
-			listView1.Ctrl = (Control)_textBoxValue_Overlapped;
+			listView1.Ctrl = _textBoxValue_Overlapped;
 			this.Controls.Add(_textBoxValue_Overlapped);
 			_textBoxValue_Overlapped.KeyPress += new KeyPressEventHandler(_textBoxValue_Overlapped_KeyPress);
 
@@ -218,7 +218,6 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 			
 		}
 
-		#region Component Designer generated code
 		/// <summary> 
 		/// Clean up any resources being used.
 		/// </summary>
@@ -404,7 +403,6 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 			this.ResumeLayout(false);
 
 		}
-		#endregion
 		#endregion
 
 		/// <summary>
@@ -610,9 +608,6 @@ namespace TALLENEX.Controls.AppSettingsCtrl
 						}
 					
 						_prevParam.Value = _textBoxValue_Overlapped.Text;
-						string[] str = new string[2];
-						str[0] = _prevParam.Cmd;
-						str[1] = _textBoxValue_Overlapped.Text;
 		
 						listView1.Items[_prevItemIndex].SubItems[1].Text = _textBoxValue_Overlapped.Text;
 
