@@ -13,27 +13,27 @@ namespace TreeViewer2
 	public class Form1 : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.MainMenu mainMenu1;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem2;
-		private System.Windows.Forms.MenuItem menuItem3;
+		private System.Windows.Forms.MenuItem menuItem_File;
+		private System.Windows.Forms.MenuItem menuItem_Open;
+		private System.Windows.Forms.MenuItem menuItem_Save;
 		protected string _fileNameAndPath;
-		private System.Windows.Forms.MenuItem menuItem5;
-		private System.Windows.Forms.MenuItem menuItem6;
-		private System.Windows.Forms.MenuItem menuItem7;
-		private System.Windows.Forms.MenuItem menuItem8;
-		private System.Windows.Forms.MenuItem menuItem4;
-		private System.Windows.Forms.MenuItem menuItem9;
-		private System.Windows.Forms.MenuItem menuItem10;
-		private System.Windows.Forms.MenuItem menuItem11;
-		private System.Windows.Forms.MenuItem menuItem12;
-		private System.Windows.Forms.MenuItem menuItem13;
-		private System.Windows.Forms.MenuItem menuItem14;
-		private System.Windows.Forms.MenuItem menuItem15;
-		private System.Windows.Forms.MenuItem menuItem16;
-		private System.Windows.Forms.MenuItem menuItem17;
-		private System.Windows.Forms.MenuItem menuItem18;
+		private System.Windows.Forms.MenuItem menuItem_SeparatorSave;
+		private System.Windows.Forms.MenuItem menuItem_SaveAs;
+		private System.Windows.Forms.MenuItem menuItem_SeparatorExit;
+		private System.Windows.Forms.MenuItem menuItem_Exit;
+		private System.Windows.Forms.MenuItem menuItem_SaveAsPicture;
+		private System.Windows.Forms.MenuItem menuItem_SeparatorPicture;
+		private System.Windows.Forms.MenuItem menuItem_Help;
+		private System.Windows.Forms.MenuItem menuItem_About;
+		private System.Windows.Forms.MenuItem menuItem_OpenTree;
+		private System.Windows.Forms.MenuItem menuItem_Tools;
+		private System.Windows.Forms.MenuItem menuItem_Options;
+		private System.Windows.Forms.MenuItem menuItem_Muscle;
+		private System.Windows.Forms.MenuItem menuItem_OpenSequenceSet;
+		private System.Windows.Forms.MenuItem menuItem_NewSequenceSet;
+		private System.Windows.Forms.MenuItem menuItem_DisplaySettings;
 		protected TALLENEX.Controls.DndControl.PropertiesContainer Properties;
-		private System.Windows.Forms.MenuItem menuItem19;
+		private System.Windows.Forms.MenuItem menuItem_Contents;
 		private TALLENEX.Controls.DndControl.DndControl dndControl1;
 
 		/// <summary>
@@ -264,165 +264,165 @@ namespace TreeViewer2
 		{
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(Form1));
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem17 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
-			this.menuItem12 = new System.Windows.Forms.MenuItem();
-			this.menuItem16 = new System.Windows.Forms.MenuItem();
-			this.menuItem5 = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem6 = new System.Windows.Forms.MenuItem();
-			this.menuItem9 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
-			this.menuItem7 = new System.Windows.Forms.MenuItem();
-			this.menuItem8 = new System.Windows.Forms.MenuItem();
-			this.menuItem13 = new System.Windows.Forms.MenuItem();
-			this.menuItem14 = new System.Windows.Forms.MenuItem();
-			this.menuItem18 = new System.Windows.Forms.MenuItem();
-			this.menuItem15 = new System.Windows.Forms.MenuItem();
-			this.menuItem10 = new System.Windows.Forms.MenuItem();
-			this.menuItem19 = new System.Windows.Forms.MenuItem();
-			this.menuItem11 = new System.Windows.Forms.MenuItem();
+			this.menuItem_File = new System.Windows.Forms.MenuItem();
+			this.menuItem_NewSequenceSet = new System.Windows.Forms.MenuItem();
+			this.menuItem_Open = new System.Windows.Forms.MenuItem();
+			this.menuItem_OpenTree = new System.Windows.Forms.MenuItem();
+			this.menuItem_OpenSequenceSet = new System.Windows.Forms.MenuItem();
+			this.menuItem_SeparatorSave = new System.Windows.Forms.MenuItem();
+			this.menuItem_Save = new System.Windows.Forms.MenuItem();
+			this.menuItem_SaveAs = new System.Windows.Forms.MenuItem();
+			this.menuItem_SeparatorPicture = new System.Windows.Forms.MenuItem();
+			this.menuItem_SaveAsPicture = new System.Windows.Forms.MenuItem();
+			this.menuItem_SeparatorExit = new System.Windows.Forms.MenuItem();
+			this.menuItem_Exit = new System.Windows.Forms.MenuItem();
+			this.menuItem_Tools = new System.Windows.Forms.MenuItem();
+			this.menuItem_Options = new System.Windows.Forms.MenuItem();
+			this.menuItem_DisplaySettings = new System.Windows.Forms.MenuItem();
+			this.menuItem_Muscle = new System.Windows.Forms.MenuItem();
+			this.menuItem_Help = new System.Windows.Forms.MenuItem();
+			this.menuItem_Contents = new System.Windows.Forms.MenuItem();
+			this.menuItem_About = new System.Windows.Forms.MenuItem();
 			this.dndControl1 = new TALLENEX.Controls.DndControl.DndControl();
 			this.SuspendLayout();
 			// 
 			// mainMenu1
 			// 
 			this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuItem1,
-																					  this.menuItem13,
-																					  this.menuItem10});
+																					  this.menuItem_File,
+																					  this.menuItem_Tools,
+																					  this.menuItem_Help});
 			// 
-			// menuItem1
+			// menuItem_File
 			// 
-			this.menuItem1.Index = 0;
-			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuItem17,
-																					  this.menuItem2,
-																					  this.menuItem5,
-																					  this.menuItem3,
-																					  this.menuItem6,
-																					  this.menuItem9,
-																					  this.menuItem4,
-																					  this.menuItem7,
-																					  this.menuItem8});
-			this.menuItem1.Text = "&File";
+			this.menuItem_File.Index = 0;
+			this.menuItem_File.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					  this.menuItem_NewSequenceSet,
+																					  this.menuItem_Open,
+																					  this.menuItem_SeparatorSave,
+																					  this.menuItem_Save,
+																					  this.menuItem_SaveAs,
+																					  this.menuItem_SeparatorPicture,
+																					  this.menuItem_SaveAsPicture,
+																					  this.menuItem_SeparatorExit,
+																					  this.menuItem_Exit});
+			this.menuItem_File.Text = "&File";
 			// 
-			// menuItem17
+			// menuItem_NewSequenceSet
 			// 
-			this.menuItem17.Index = 0;
-			this.menuItem17.Text = "&New Sequence Set";
-			this.menuItem17.Click += new System.EventHandler(this.menuItem17_Click);
+			this.menuItem_NewSequenceSet.Index = 0;
+			this.menuItem_NewSequenceSet.Text = "&New Sequence Set";
+			this.menuItem_NewSequenceSet.Click += new System.EventHandler(this.menuItem_NewSequenceSet_Click);
 			// 
-			// menuItem2
+			// menuItem_Open
 			// 
-			this.menuItem2.Index = 1;
-			this.menuItem2.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					   this.menuItem12,
-																					   this.menuItem16});
-			this.menuItem2.Text = "&Open";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+			this.menuItem_Open.Index = 1;
+			this.menuItem_Open.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					   this.menuItem_OpenTree,
+																					   this.menuItem_OpenSequenceSet});
+			this.menuItem_Open.Text = "&Open";
+			this.menuItem_Open.Click += new System.EventHandler(this.menuItem_Open_Click);
 			// 
-			// menuItem12
+			// menuItem_OpenTree
 			// 
-			this.menuItem12.Index = 0;
-			this.menuItem12.Text = "&Tree";
-			this.menuItem12.Click += new System.EventHandler(this.menuItem12_Click);
+			this.menuItem_OpenTree.Index = 0;
+			this.menuItem_OpenTree.Text = "&Tree";
+			this.menuItem_OpenTree.Click += new System.EventHandler(this.menuItem_OpenTree_Click);
 			// 
-			// menuItem16
+			// menuItem_OpenSequenceSet
 			// 
-			this.menuItem16.Index = 1;
-			this.menuItem16.Text = "S&equence Set";
-			this.menuItem16.Click += new System.EventHandler(this.menuItem16_Click);
+			this.menuItem_OpenSequenceSet.Index = 1;
+			this.menuItem_OpenSequenceSet.Text = "S&equence Set";
+			this.menuItem_OpenSequenceSet.Click += new System.EventHandler(this.menuItem_OpenSequenceSet_Click);
 			// 
-			// menuItem5
+			// menuItem_SeparatorSave
 			// 
-			this.menuItem5.Index = 2;
-			this.menuItem5.Text = "-";
+			this.menuItem_SeparatorSave.Index = 2;
+			this.menuItem_SeparatorSave.Text = "-";
 			// 
-			// menuItem3
+			// menuItem_Save
 			// 
-			this.menuItem3.Enabled = false;
-			this.menuItem3.Index = 3;
-			this.menuItem3.Text = "&Save";
-			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click_1);
+			this.menuItem_Save.Enabled = false;
+			this.menuItem_Save.Index = 3;
+			this.menuItem_Save.Text = "&Save";
+			this.menuItem_Save.Click += new System.EventHandler(this.menuItem_Save_Click);
 			// 
-			// menuItem6
+			// menuItem_SaveAs
 			// 
-			this.menuItem6.Enabled = false;
-			this.menuItem6.Index = 4;
-			this.menuItem6.Text = "S&ave As";
-			this.menuItem6.Click += new System.EventHandler(this.menuItem6_Click);
+			this.menuItem_SaveAs.Enabled = false;
+			this.menuItem_SaveAs.Index = 4;
+			this.menuItem_SaveAs.Text = "S&ave As";
+			this.menuItem_SaveAs.Click += new System.EventHandler(this.menuItem_SaveAs_Click);
 			// 
-			// menuItem9
+			// menuItem_SeparatorPicture
 			// 
-			this.menuItem9.Index = 5;
-			this.menuItem9.Text = "-";
+			this.menuItem_SeparatorPicture.Index = 5;
+			this.menuItem_SeparatorPicture.Text = "-";
 			// 
-			// menuItem4
+			// menuItem_SaveAsPicture
 			// 
-			this.menuItem4.Enabled = false;
-			this.menuItem4.Index = 6;
-			this.menuItem4.Text = "Save As &Picture";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuItem_SaveAsPicture.Enabled = false;
+			this.menuItem_SaveAsPicture.Index = 6;
+			this.menuItem_SaveAsPicture.Text = "Save As &Picture";
+			this.menuItem_SaveAsPicture.Click += new System.EventHandler(this.menuItem_SaveAsPicture_Click);
 			// 
-			// menuItem7
+			// menuItem_SeparatorExit
 			// 
-			this.menuItem7.Index = 7;
-			this.menuItem7.Text = "-";
+			this.menuItem_SeparatorExit.Index = 7;
+			this.menuItem_SeparatorExit.Text = "-";
 			// 
-			// menuItem8
+			// menuItem_Exit
 			// 
-			this.menuItem8.Index = 8;
-			this.menuItem8.Text = "E&xit";
-			this.menuItem8.Click += new System.EventHandler(this.menuItem8_Click);
+			this.menuItem_Exit.Index = 8;
+			this.menuItem_Exit.Text = "E&xit";
+			this.menuItem_Exit.Click += new System.EventHandler(this.menuItem_Exit_Click);
 			// 
-			// menuItem13
+			// menuItem_Tools
 			// 
-			this.menuItem13.Index = 1;
-			this.menuItem13.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					   this.menuItem14});
-			this.menuItem13.Text = "&Tools";
+			this.menuItem_Tools.Index = 1;
+			this.menuItem_Tools.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					   this.menuItem_Options});
+			this.menuItem_Tools.Text = "&Tools";
 			// 
-			// menuItem14
+			// menuItem_Options
 			// 
-			this.menuItem14.Index = 0;
-			this.menuItem14.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					   this.menuItem18,
-																					   this.menuItem15});
-			this.menuItem14.Text = "&Options";
+			this.menuItem_Options.Index = 0;
+			this.menuItem_Options.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					   this.menuItem_DisplaySettings,
+																					   this.menuItem_Muscle});
+			this.menuItem_Options.Text = "&Options";
 			// 
-			// menuItem18
+			// menuItem_DisplaySettings
 			// 
-			this.menuItem18.Index = 0;
-			this.menuItem18.Text = "&Display Settings";
-			this.menuItem18.Click += new System.EventHandler(this.menuItem18_Click);
+			this.menuItem_DisplaySettings.Index = 0;
+			this.menuItem_DisplaySettings.Text = "&Display Settings";
+			this.menuItem_DisplaySettings.Click += new System.EventHandler(this.menuItem_DisplaySettings_Click);
 			// 
-			// menuItem15
+			// menuItem_Muscle
 			// 
-			this.menuItem15.Index = 1;
-			this.menuItem15.Text = "&Muscle";
-			this.menuItem15.Click += new System.EventHandler(this.menuItem15_Click);
+			this.menuItem_Muscle.Index = 1;
+			this.menuItem_Muscle.Text = "&Muscle";
+			this.menuItem_Muscle.Click += new System.EventHandler(this.menuItem_Muscle_Click);
 			// 
-			// menuItem10
+			// menuItem_Help
 			// 
-			this.menuItem10.Index = 2;
-			this.menuItem10.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					   this.menuItem19,
-																					   this.menuItem11});
-			this.menuItem10.Text = "&Help";
+			this.menuItem_Help.Index = 2;
+			this.menuItem_Help.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					   this.menuItem_Contents,
+																					   this.menuItem_About});
+			this.menuItem_Help.Text = "&Help";
 			// 
-			// menuItem19
+			// menuItem_Contents
 			// 
-			this.menuItem19.Index = 0;
-			this.menuItem19.Text = "Contents";
-			this.menuItem19.Click += new System.EventHandler(this.menuItem19_Click);
+			this.menuItem_Contents.Index = 0;
+			this.menuItem_Contents.Text = "Contents";
+			this.menuItem_Contents.Click += new System.EventHandler(this.menuItem_Contents_Click);
 			// 
-			// menuItem11
+			// menuItem_About
 			// 
-			this.menuItem11.Index = 1;
-			this.menuItem11.Text = "&About";
-			this.menuItem11.Click += new System.EventHandler(this.menuItem11_Click);
+			this.menuItem_About.Index = 1;
+			this.menuItem_About.Text = "&About";
+			this.menuItem_About.Click += new System.EventHandler(this.menuItem_About_Click);
 			// 
 			// dndControl1
 			// 
@@ -463,13 +463,13 @@ namespace TreeViewer2
 				
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void menuItem_Open_Click(object sender, System.EventArgs e)
 		{
 		
 		}
 
 		//Save tree file
-		private void menuItem3_Click_1(object sender, System.EventArgs e)
+		private void menuItem_Save_Click(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -484,7 +484,7 @@ namespace TreeViewer2
 		}
 
 		//Save tree file as
-		private void menuItem6_Click(object sender, System.EventArgs e)
+		private void menuItem_SaveAs_Click(object sender, System.EventArgs e)
 		{
 			SaveFileDialog fileDialog = new SaveFileDialog();
 			fileDialog.Filter = "XML dendrogram(*.dndxml) |*.dndxml";
@@ -506,7 +506,7 @@ namespace TreeViewer2
 		}
 
 		//Save as bitmap
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void menuItem_SaveAsPicture_Click(object sender, System.EventArgs e)
 		{
 			// The picture dialog is seeded with the tree's normal size, and the chosen Zoom scales
 			// from it.
@@ -531,13 +531,13 @@ namespace TreeViewer2
 		}
 
 		//Exit application
-		private void menuItem8_Click(object sender, System.EventArgs e)
+		private void menuItem_Exit_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
 		
 		//Show about box
-		private void menuItem11_Click(object sender, System.EventArgs e)
+		private void menuItem_About_Click(object sender, System.EventArgs e)
 		{
 			About dialog = new About();
 			dialog.StartPosition = FormStartPosition.CenterParent;
@@ -545,7 +545,7 @@ namespace TreeViewer2
 		}
 
 		//Open tree file
-		private void menuItem12_Click(object sender, System.EventArgs e)
+		private void menuItem_OpenTree_Click(object sender, System.EventArgs e)
 		{
 			OpenFileDialog fileDialog = new OpenFileDialog();
 			fileDialog.Filter = "XML Dendrogram (*.dndxml)|*.dndxml|Clustal tree(*.dnd)|*.dnd";
@@ -622,17 +622,17 @@ namespace TreeViewer2
 				dndControl1.Properties = this.Properties;
 					
 				this.Text = "ArboDraw " + xmlFileNameAndPath;
-				menuItem3.Enabled = true;
-				menuItem6.Enabled = true;
-				menuItem4.Enabled = true;
+				menuItem_Save.Enabled = true;
+				menuItem_SaveAs.Enabled = true;
+				menuItem_SaveAsPicture.Enabled = true;
 			}
 			catch(Exception)
 			{
 				// _fileNameAndPath may already point at the failed file. Disabling the save items
 				// keeps Save from writing to it until another load succeeds.
-				menuItem3.Enabled = false;
-				menuItem4.Enabled = false;
-				menuItem6.Enabled = false;
+				menuItem_Save.Enabled = false;
+				menuItem_SaveAsPicture.Enabled = false;
+				menuItem_SaveAs.Enabled = false;
 				dndControl1.Reset();
 				MessageBox.Show(this, "!!! There was an error opening the file. Please check the file name, path and the correctness of file format.", "Error opening file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
@@ -702,15 +702,15 @@ namespace TreeViewer2
 				dndControl1.Properties = this.Properties;
 					
 				this.Text = "ArboDraw " + xmlFileNameAndPath;
-				menuItem3.Enabled = true;
-				menuItem6.Enabled = true;
-				menuItem4.Enabled = true;
+				menuItem_Save.Enabled = true;
+				menuItem_SaveAs.Enabled = true;
+				menuItem_SaveAsPicture.Enabled = true;
 			}
 			catch(Exception)
 			{
-				menuItem3.Enabled = false;
-				menuItem4.Enabled = false;
-				menuItem6.Enabled = false;
+				menuItem_Save.Enabled = false;
+				menuItem_SaveAsPicture.Enabled = false;
+				menuItem_SaveAs.Enabled = false;
 				dndControl1.Reset();
 				MessageBox.Show(this, "!!! There was an error opening the file. Please check the file name, path and the correctness of file format.", "Error opening file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
@@ -720,7 +720,7 @@ namespace TreeViewer2
 		/// <summary>
 		/// Opens a sequence set file of .fasta or .seq format
 		/// </summary>
-		private void menuItem16_Click(object sender, System.EventArgs e)
+		private void menuItem_OpenSequenceSet_Click(object sender, System.EventArgs e)
 		{
 			OpenFileDialog fileDialog = new OpenFileDialog();
 			fileDialog.Filter = "FASTA(*.fasta)|*.fasta|Sequence(*.seq)|*.seq|All Files(*.*)|*.*";
@@ -747,15 +747,15 @@ namespace TreeViewer2
 					_fileNameAndPath = xmlFileNameAndPath;
 					dndControl1.LoadXmlTree(xmlFileNameAndPath);
 					this.Text = "ArboDraw " + xmlFileNameAndPath;
-					menuItem3.Enabled = true;
-					menuItem6.Enabled = true;
-					menuItem4.Enabled = true;
+					menuItem_Save.Enabled = true;
+					menuItem_SaveAs.Enabled = true;
+					menuItem_SaveAsPicture.Enabled = true;
 				}
 				catch(Exception)
 				{
-					menuItem3.Enabled = false;
-					menuItem4.Enabled = false;
-					menuItem6.Enabled = false;
+					menuItem_Save.Enabled = false;
+					menuItem_SaveAsPicture.Enabled = false;
+					menuItem_SaveAs.Enabled = false;
 					dndControl1.Reset();
 					MessageBox.Show(this, "!!! There was an error opening the file. Please check the file name, path and the correctness of file format.", "Error opening file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
@@ -782,15 +782,15 @@ namespace TreeViewer2
 					_fileNameAndPath = xmlFileNameAndPath;
 					dndControl1.LoadXmlTree(xmlFileNameAndPath);
 					this.Text = "ArboDraw " + xmlFileNameAndPath;
-					menuItem3.Enabled = true;
-					menuItem6.Enabled = true;
-					menuItem4.Enabled = true;
+					menuItem_Save.Enabled = true;
+					menuItem_SaveAs.Enabled = true;
+					menuItem_SaveAsPicture.Enabled = true;
 				}
 				catch(Exception)
 				{
-					menuItem3.Enabled = false;
-					menuItem4.Enabled = false;
-					menuItem6.Enabled = false;
+					menuItem_Save.Enabled = false;
+					menuItem_SaveAsPicture.Enabled = false;
+					menuItem_SaveAs.Enabled = false;
 					dndControl1.Reset();
 					MessageBox.Show(this, "!!! There was an error opening the file. Please check the file name, path and the correctness of file format.", "Error opening file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
@@ -798,7 +798,7 @@ namespace TreeViewer2
 		}
 
 		//Create new sequence set
-		private void menuItem17_Click(object sender, System.EventArgs e)
+		private void menuItem_NewSequenceSet_Click(object sender, System.EventArgs e)
 		{
 			//Initialize the sequence set form with no file name.
 			//It will automatically change to the create sequence set mode
@@ -817,15 +817,15 @@ namespace TreeViewer2
 					_fileNameAndPath = xmlFileNameAndPath;
 					dndControl1.LoadXmlTree(xmlFileNameAndPath);
 					this.Text = "ArboDraw " + xmlFileNameAndPath;
-					menuItem3.Enabled = true;
-					menuItem6.Enabled = true;
-					menuItem4.Enabled = true;
+					menuItem_Save.Enabled = true;
+					menuItem_SaveAs.Enabled = true;
+					menuItem_SaveAsPicture.Enabled = true;
 				}
 				catch(Exception e2)
 				{
-					menuItem3.Enabled = false;
-					menuItem4.Enabled = false;
-					menuItem6.Enabled = false;
+					menuItem_Save.Enabled = false;
+					menuItem_SaveAsPicture.Enabled = false;
+					menuItem_SaveAs.Enabled = false;
 					dndControl1.Reset();
 					MessageBox.Show(this, "!!! There was an error opening the file. Please check the file name, path and the correctness of file format.", "Error opening file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
@@ -833,7 +833,7 @@ namespace TreeViewer2
 		}
 
 		//Configure the settings of muscle
-		private void menuItem15_Click(object sender, System.EventArgs e)
+		private void menuItem_Muscle_Click(object sender, System.EventArgs e)
 		{
 			string appPath = Application.StartupPath;
 
@@ -847,7 +847,7 @@ namespace TreeViewer2
 		}
 
 		//Configure the dnd viewer
-		private void menuItem18_Click(object sender, System.EventArgs e)
+		private void menuItem_DisplaySettings_Click(object sender, System.EventArgs e)
 		{
 			//Open a form giving the options for configuring de dnd viewer
 			
@@ -866,7 +866,7 @@ namespace TreeViewer2
 		}
 
 		//Open help file
-		private void menuItem19_Click(object sender, System.EventArgs e)
+		private void menuItem_Contents_Click(object sender, System.EventArgs e)
 		{
 			string appPath = System.Windows.Forms.Application.StartupPath;
 			string helpfile = System.IO.Path.Combine(appPath, "arbodrawhelp.chm");

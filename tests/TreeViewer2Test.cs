@@ -113,7 +113,7 @@ namespace TreeViewer2.Tests
 
 			Assert.AreEqual(3, Tree.Properties.LineWidth);
 			Assert.AreEqual(Color.FromArgb(255, 251, 236), Tree.Properties.BgColor);
-			Assert.IsFalse(Menu("menuItem3").Enabled);
+			Assert.IsFalse(Menu("menuItem_Save").Enabled);
 		}
 
 		[Test]
@@ -136,7 +136,7 @@ namespace TreeViewer2.Tests
 			XmlDocument doc = new XmlDocument();
 			doc.Load(xml);
 			Assert.AreEqual(">seqA\r\nprotein alpha", doc.SelectSingleNode("//node[@id='seqA']/annotation").InnerText);
-			Assert.IsTrue(Menu("menuItem3").Enabled);
+			Assert.IsTrue(Menu("menuItem_Save").Enabled);
 			Assert.Greater(Tree.Properties.NormalWidth, 1);
 		}
 
@@ -147,12 +147,12 @@ namespace TreeViewer2.Tests
 			string xml = Path.Combine(_dir, "tree.dndxml");
 			Assert.IsNull(new XmlDocumentLoader(xml).Doc.SelectSingleNode("/dnd/properties"));
 
-			Menu("menuItem3").PerformClick();
+			Menu("menuItem_Save").PerformClick();
 			Assert.IsNotNull(new XmlDocumentLoader(xml).Doc.SelectSingleNode("/dnd/properties/font"));
 
 			string other = Path.Combine(_dir, "other.dndxml");
 			UiHelper.AnswerFileDialog(other);
-			Menu("menuItem6").PerformClick();
+			Menu("menuItem_SaveAs").PerformClick();
 			Assert.AreEqual(3, new XmlDocumentLoader(other).Doc.SelectNodes("//annotation").Count);
 			Assert.AreEqual("ArboDraw " + _dir + "\\tree.dndxml", _form.Text);
 		}
@@ -162,7 +162,7 @@ namespace TreeViewer2.Tests
 		{
 			Open(WriteTree());
 			UiHelper.WhenShown<FormViewerConfig>(delegate(FormViewerConfig dialog) { UiHelper.Click(dialog, "button_OK"); });
-			Menu("menuItem18").PerformClick();
+			Menu("menuItem_DisplaySettings").PerformClick();
 			string png = Path.Combine(_dir, "tree.png");
 			string size = null;
 			UiHelper.WhenShown<SaveAsPic>(delegate(SaveAsPic dialog)
@@ -173,7 +173,7 @@ namespace TreeViewer2.Tests
 				UiHelper.Click(dialog, "button_OK");
 			});
 
-			Menu("menuItem4").PerformClick();
+			Menu("menuItem_SaveAsPicture").PerformClick();
 
 			int width = Tree.Properties.NormalWidth * 2, height = Tree.Properties.NormalHeight * 2;
 			Assert.AreEqual("Size: " + width + " x " + height + " pixels", size);
@@ -217,7 +217,7 @@ namespace TreeViewer2.Tests
 				UiHelper.Click(dialog, "button_OK");
 			});
 
-			Menu("menuItem18").PerformClick();
+			Menu("menuItem_DisplaySettings").PerformClick();
 
 			Assert.AreEqual(4, reloaded);
 			Assert.AreEqual(4, Tree.Properties.LineWidth);
@@ -242,7 +242,7 @@ namespace TreeViewer2.Tests
 				UiHelper.Click(dialog, "button_Cancel");
 			});
 
-			Menu("menuItem18").PerformClick();
+			Menu("menuItem_DisplaySettings").PerformClick();
 
 			Assert.AreEqual("Error opening file", caption);
 		}
@@ -276,7 +276,7 @@ namespace TreeViewer2.Tests
 			_form.Show();
 			AnswerSequenceSet(Fasta);
 
-			Menu("menuItem17").PerformClick();
+			Menu("menuItem_NewSequenceSet").PerformClick();
 
 			string xml = Path.Combine(_dir, "typed.dndxml");
 			Assert.AreEqual("ArboDraw " + _dir + "\\typed.dndxml", _form.Text);
@@ -285,7 +285,7 @@ namespace TreeViewer2.Tests
 			XmlDocument doc = new XmlDocumentLoader(xml).Doc;
 			Assert.AreEqual(3, doc.SelectNodes("//node[@id]").Count);
 			Assert.AreEqual(">seqC\r\ngamma", doc.SelectSingleNode("//node[@id='seqC']/annotation").InnerText);
-			Assert.IsTrue(Menu("menuItem3").Enabled);
+			Assert.IsTrue(Menu("menuItem_Save").Enabled);
 		}
 
 		[Test]
@@ -308,11 +308,11 @@ namespace TreeViewer2.Tests
 				UiHelper.Click(shown, "button_Cancel");
 			});
 
-			Menu("menuItem17").PerformClick();
+			Menu("menuItem_NewSequenceSet").PerformClick();
 
 			StringAssert.StartsWith("MUSCLE failed", status);
 			Assert.AreEqual(DialogResult.Cancel, dialog.DialogResult);
-			Assert.IsFalse(Menu("menuItem3").Enabled);
+			Assert.IsFalse(Menu("menuItem_Save").Enabled);
 		}
 
 		[Test]
@@ -326,7 +326,7 @@ namespace TreeViewer2.Tests
 				UiHelper.Click(dialog, "button_OK");
 			});
 
-			Menu("menuItem15").PerformClick();
+			Menu("menuItem_Muscle").PerformClick();
 
 			AppSettings muscle = new AppSettings(_config, "muscle");
 			Assert.AreEqual("2", ((Parameter)muscle.CmdParameters["-maxiters"]).Value);
@@ -349,7 +349,7 @@ namespace TreeViewer2.Tests
 			Open(bad);
 
 			Assert.AreEqual("Error opening file", caption);
-			Assert.IsFalse(Menu("menuItem3").Enabled);
+			Assert.IsFalse(Menu("menuItem_Save").Enabled);
 		}
 
 		class XmlDocumentLoader
