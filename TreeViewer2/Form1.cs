@@ -148,7 +148,7 @@ namespace TreeViewer2
 					string family;
 					// The style starts as Regular, which is zero, and flags are ORed in. For
 					// example, bold="true" and italic="true" give Bold|Italic.
-					FontStyle style = new System.Drawing.FontStyle();;
+					FontStyle style = new System.Drawing.FontStyle();
 					bool bold, italic, strikeout, underline;
 
 					// Parsed as double and narrowed to float for the Font constructor. Parsing
@@ -477,7 +477,7 @@ namespace TreeViewer2
 				// .dnd file. This item is enabled only after a load succeeds.
 				dndControl1.SaveXml(this._fileNameAndPath);
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
 				MessageBox.Show(this, "!!! There was an error saving the file. Please check the file name, path and the availability of disk space.", "Error saving file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
@@ -498,7 +498,7 @@ namespace TreeViewer2
 					// writes to the opened file.
 					dndControl1.SaveXml(fileDialog.FileName);
 				}
-				catch(Exception ex)
+				catch(Exception)
 				{
 					MessageBox.Show(this, "!!! There was an error saving the file. Please check the file name, path and the availability of disk space.", "Error saving file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
@@ -523,7 +523,7 @@ namespace TreeViewer2
 				{
 					dndControl1.SavePicture(sap.PicFileNameAndPath, sap.Zoom);
 				}
-				catch(Exception ex)
+				catch(Exception)
 				{
 					MessageBox.Show(this, "!!! There was an error saving the file. Please check the file name, path and the availability of disk space.", "Error saving file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
@@ -563,13 +563,13 @@ namespace TreeViewer2
 				{
 					//Check if the XML file name for this dnd file already exists
 					//if so ask whether to overwrite it
-					int lastBackSlashIndex = fileDialog.FileName.LastIndexOfAny(new char[] { '\\', '/' });
+					int lastSeparatorIndex = fileDialog.FileName.LastIndexOfAny(new char[] { '\\', '/' });
 					// Derives the XML name next to the .dnd file, for example "C:\data\tree.dnd"
 					// becomes "C:\data\tree.dndxml". A name with no backslash or slash, or a file
 					// name with no dot, makes Substring throw. That lands in the outer catch as an
 					// open error.
-					string path = fileDialog.FileName.Substring(0, lastBackSlashIndex);
-					string fName = fileDialog.FileName.Substring(lastBackSlashIndex + 1);
+					string path = fileDialog.FileName.Substring(0, lastSeparatorIndex);
+					string fName = fileDialog.FileName.Substring(lastSeparatorIndex + 1);
 					int dotIndex = fName.LastIndexOf(".");
 					string rootName = fName.Substring(0, dotIndex);
 					xmlFileNameAndPath = path + "\\" + rootName + ".dndxml";
@@ -652,11 +652,11 @@ namespace TreeViewer2
 				{
 					//Check if the XML file name for this dnd file already exists
 					//if so ask whether to overwrite it
-					int lastBackSlashIndex = fileName.LastIndexOfAny(new char[] { '\\', '/' });
+					int lastSeparatorIndex = fileName.LastIndexOfAny(new char[] { '\\', '/' });
 					// Same derivation and overwrite prompt as the Open Tree menu handler, for
 					// files passed at start-up.
-					string path = fileName.Substring(0, lastBackSlashIndex);
-					string fName = fileName.Substring(lastBackSlashIndex + 1);
+					string path = fileName.Substring(0, lastSeparatorIndex);
+					string fName = fileName.Substring(lastSeparatorIndex + 1);
 					int dotIndex = fName.LastIndexOf(".");
 					string rootName = fName.Substring(0, dotIndex);
 					xmlFileNameAndPath = path + "\\" + rootName + ".dndxml";
@@ -821,7 +821,7 @@ namespace TreeViewer2
 					menuItem_SaveAs.Enabled = true;
 					menuItem_SaveAsPicture.Enabled = true;
 				}
-				catch(Exception e2)
+				catch(Exception)
 				{
 					menuItem_Save.Enabled = false;
 					menuItem_SaveAsPicture.Enabled = false;
