@@ -27,7 +27,7 @@ namespace TALLENEX.AuxCommon
             int pos1 = fileNameAndPath.LastIndexOfAny(new char[] { '\\', '/' });
             string path = fileNameAndPath.Substring(0, pos1);
             string fullName = fileNameAndPath.Substring(pos1 + 1);
-            int pos2 = (fullName).LastIndexOf(".");
+            int pos2 = fullName.LastIndexOf(".");
             string nameRoot = fullName.Substring(0,pos2);
              return new SplitFNameAndPath { Path = path, FullName = fullName, NameRoot = nameRoot, Extension = fullName.Substring(pos2 + 1) };
 
