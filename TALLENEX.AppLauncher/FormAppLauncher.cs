@@ -29,13 +29,13 @@ namespace TALLENEX.AppLauncher {
 		#region Controls
 
 		private System.Windows.Forms.Button button_Stop;
-		private System.Windows.Forms.PictureBox pictureBox1;
+		private System.Windows.Forms.PictureBox pictureBox_Running;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.TextBox textBox_CmdLine;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.GroupBox groupBox2;
 		private System.Windows.Forms.Button button_Run;
-		private System.Windows.Forms.PictureBox pictureBox2;
+		private System.Windows.Forms.PictureBox pictureBox_Done;
 		private System.Windows.Forms.Timer timer1;
 		private System.Windows.Forms.Label label_Time;
 		private System.Windows.Forms.GroupBox groupBox_Time;
@@ -121,7 +121,7 @@ namespace TALLENEX.AppLauncher {
 			button_Stop.Text = "Stop";
 			button_Run.Enabled = false;
 
-			pictureBox1.Visible = true;
+			pictureBox_Running.Visible = true;
 			groupBox_Time.Visible = true;
 			label_Time.Visible = true;
 			// The timer ticks every 1000 ms and measures from this moment.
@@ -162,8 +162,8 @@ namespace TALLENEX.AppLauncher {
 				}
 				button_Stop.Text = "Done";
 				button_Run.Visible = false;
-				pictureBox1.Visible = false;
-				pictureBox2.Visible = true;
+				pictureBox_Running.Visible = false;
+				pictureBox_Done.Visible = true;
 				timer1.Stop();
 				RaiseAppExitEvent(args);
 				// NormalExit starts true and is only ever set to false, never back to true.
@@ -209,12 +209,12 @@ namespace TALLENEX.AppLauncher {
 			this.components = new System.ComponentModel.Container();
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(FormAppLauncher));
 			this.button_Stop = new System.Windows.Forms.Button();
-			this.pictureBox1 = new System.Windows.Forms.PictureBox();
+			this.pictureBox_Running = new System.Windows.Forms.PictureBox();
 			this.textBox_CmdLine = new System.Windows.Forms.TextBox();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.button_Run = new System.Windows.Forms.Button();
-			this.pictureBox2 = new System.Windows.Forms.PictureBox();
+			this.pictureBox_Done = new System.Windows.Forms.PictureBox();
 			this.label_Time = new System.Windows.Forms.Label();
 			this.timer1 = new System.Windows.Forms.Timer(this.components);
 			this.groupBox_Time = new System.Windows.Forms.GroupBox();
@@ -228,13 +228,13 @@ namespace TALLENEX.AppLauncher {
 			this.button_Stop.TabIndex = 1;
 			this.button_Stop.Text = "Cancel";
 			this.button_Stop.Click += new System.EventHandler(this.button_Stop_Click);
-			this.pictureBox1.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox1.Image")));
-			this.pictureBox1.Location = new System.Drawing.Point(8, 264);
-			this.pictureBox1.Name = "pictureBox1";
-			this.pictureBox1.Size = new System.Drawing.Size(88, 64);
-			this.pictureBox1.TabIndex = 2;
-			this.pictureBox1.TabStop = false;
-			this.pictureBox1.Visible = false;
+			this.pictureBox_Running.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox_Running.Image")));
+			this.pictureBox_Running.Location = new System.Drawing.Point(8, 264);
+			this.pictureBox_Running.Name = "pictureBox_Running";
+			this.pictureBox_Running.Size = new System.Drawing.Size(88, 64);
+			this.pictureBox_Running.TabIndex = 2;
+			this.pictureBox_Running.TabStop = false;
+			this.pictureBox_Running.Visible = false;
 			this.textBox_CmdLine.Location = new System.Drawing.Point(8, 16);
 			this.textBox_CmdLine.Multiline = true;
 			this.textBox_CmdLine.Name = "textBox_CmdLine";
@@ -264,13 +264,13 @@ namespace TALLENEX.AppLauncher {
 			this.button_Run.TabIndex = 6;
 			this.button_Run.Text = "Run";
 			this.button_Run.Click += new System.EventHandler(this.button_Run_Click);
-			this.pictureBox2.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox2.Image")));
-			this.pictureBox2.Location = new System.Drawing.Point(8, 264);
-			this.pictureBox2.Name = "pictureBox2";
-			this.pictureBox2.Size = new System.Drawing.Size(88, 64);
-			this.pictureBox2.TabIndex = 7;
-			this.pictureBox2.TabStop = false;
-			this.pictureBox2.Visible = false;
+			this.pictureBox_Done.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox_Done.Image")));
+			this.pictureBox_Done.Location = new System.Drawing.Point(8, 264);
+			this.pictureBox_Done.Name = "pictureBox_Done";
+			this.pictureBox_Done.Size = new System.Drawing.Size(88, 64);
+			this.pictureBox_Done.TabIndex = 7;
+			this.pictureBox_Done.TabStop = false;
+			this.pictureBox_Done.Visible = false;
 			this.label_Time.Location = new System.Drawing.Point(8, 24);
 			this.label_Time.Name = "label_Time";
 			this.label_Time.Size = new System.Drawing.Size(56, 16);
@@ -297,11 +297,11 @@ namespace TALLENEX.AppLauncher {
 			this.ClientSize = new System.Drawing.Size(416, 327);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 																		  this.groupBox_Time,
-																		  this.pictureBox2,
+																		  this.pictureBox_Done,
 																		  this.button_Run,
 																		  this.groupBox2,
 																		  this.groupBox1,
-																		  this.pictureBox1,
+																		  this.pictureBox_Running,
 																		  this.button_Stop});
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -335,7 +335,7 @@ namespace TALLENEX.AppLauncher {
 					}
 					button_Stop.Text = "Cancel";
 					button_Run.Enabled = true;
-					pictureBox1.Visible = false;
+					pictureBox_Running.Visible = false;
 					label_Time.Visible = false;
 					groupBox_Time.Visible = false;
 					timer1.Stop();
