@@ -132,22 +132,22 @@ namespace TALLENEX.Controls.AppSettingsCtrl {
    } // class ACListView : ListView
 
 	/// <summary>
-	/// Wraps the designer folder dialog to give it a fixed description.
+	/// Wraps the folder browser dialog to give it a fixed description.
 	/// </summary>
 	public class FolderBrowser : System.Windows.Forms.Design.FolderNameEditor {
 
-		System.Windows.Forms.Design.FolderNameEditor.FolderBrowser _browser;
+		FolderBrowserDialog _browser;
 		string _description;
 		public string DirName;
       
 		public	FolderBrowser() {
 			_description = "Select folder";
-			_browser = new System.Windows.Forms.Design.FolderNameEditor.FolderBrowser();
+			_browser = new FolderBrowserDialog();
 		}
 
 		public string DirectoryPath {
 			get {
-				return(_browser.DirectoryPath);
+				return(_browser.SelectedPath);
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using NUnit.Framework;
@@ -198,6 +199,48 @@ namespace TreeViewer2.Tests
 			Assert.AreEqual("file", added.Type);
 			Assert.AreEqual("output", added.Description);
 			Assert.AreEqual("a.fasta", ValueOf("-in"));
+		}
+
+		// Presses the row's browse button and answers the folder dialog with the folder and OK,
+		// or with Cancel when the folder is null.
+		static void BrowseFolder(FormAppSettings form, string cmd, string folder)
+		{
+			Select(form, cmd);
+			UiHelper.WhenShown<Form>(delegate(Form dialog)
+			{
+				if (folder != null)
+				{
+					FolderBrowserDialog browser = (FolderBrowserDialog)dialog.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+					browser.SelectedPath = folder;
+				}
+				foreach (Control control in dialog.Controls)
+				{
+					if (control is Button && control.Text == (folder != null ? "OK" : "Cancel"))
+					{
+						((Button)control).PerformClick();
+					}
+				}
+			});
+			((Button)UiHelper.Field(UiHelper.Find<AppSettingsCtrl>(form, "appSettingsCtrl1"), "_button_Browse")).PerformClick();
+		}
+
+		[Test]
+		public void BrowseButtonOfDirRowSetsChosenFolderAndCancelKeepsIt()
+		{
+			File.WriteAllText(_file, File.ReadAllText(_file).Replace("</CmdParameters>",
+				"<param><cmd>-workdir</cmd><type>dir</type><value>/none</value></param></CmdParameters>"));
+			string folder = TestContext.CurrentContext.TestDirectory;
+			string afterCancel = null;
+			Show(delegate(FormAppSettings form)
+			{
+				BrowseFolder(form, "-workdir", null);
+				afterCancel = Editor(form).Text;
+				BrowseFolder(form, "-workdir", folder);
+				UiHelper.Click(form, "button_OK");
+			});
+
+			Assert.AreEqual("/none", afterCancel);
+			Assert.AreEqual(folder, ValueOf("-workdir"));
 		}
 
 		[Test]
