@@ -358,6 +358,7 @@ namespace TALLENEX.Controls.DndControl
 			ComputeNormalSize();
 			NormalZoom();
 			UpdateSize();
+			Invalidate();
 		}
 
 		protected void CalculateNormalXScalingFactor()

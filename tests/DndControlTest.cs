@@ -252,6 +252,15 @@ namespace TreeViewer2.Tests
 			int widest = _dnd.Properties.NormalWidth;
 			PressToolButton(5);
 			Assert.AreEqual(widest, _dnd.Properties.NormalWidth);
+
+			// Fit repaints even when the control's width is already the fitted one.
+			PressToolButton(6);
+			Application.DoEvents();
+			int paints = 0;
+			Inner.Paint += delegate { paints++; };
+			PressToolButton(6);
+			Application.DoEvents();
+			Assert.Greater(paints, 0);
 		}
 
 		[Test]
